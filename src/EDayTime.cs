@@ -1,0 +1,12 @@
+/// <summary>
+/// Times of day. Unknown is the default and MAX counts the values.
+/// </summary>
+public enum EDayTime
+{
+	Unknown,
+	Morning,
+	Noon,
+	Evening,
+	Night,
+	MAX
+}

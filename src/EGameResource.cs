@@ -1,0 +1,11 @@
+public enum EGameResource
+{
+	Food,	// smile
+	Rage,	// hate
+	
+	Gold,	// chaos
+	Faith,	// faith
+	
+	MAX
+
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Result of the last game. Story uses the Minor script only for Victory.
+/// </summary>
+public enum ELastGame
+{
+    Unknown,
+    Defeat,
+    Victory
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Listed in the order the start-up sequence passes through its stages.
+/// </summary>
+public enum EStartGameStage {
+	InitialWait,
+	FadeInSplashScreen,
+	DisplaySplashSceen,
+	FadeOutSplashScreen
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Dying comes before Dead, so a warrior passes through Dying first.
+/// </summary>
+public enum EWarriorState {
+	Home,
+	Moving,
+	Attacking,
+
+	Prisoner,
+
+	Dying,
+	Dead
+}

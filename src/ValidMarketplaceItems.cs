@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ValidMarketplaceItems : MonoBehaviour
+{
+	public EMarketplaceItem [] m_validItemsArray;
+}
