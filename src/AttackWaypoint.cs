@@ -1,4 +1,5 @@
 using UnityEngine;
+using Navigation;
 
 /// <summary>
 /// A waypoint that also holds the soul to attack once it is reached.

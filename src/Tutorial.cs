@@ -1,14 +1,8 @@
-using Sparks;
 
 using Global;
-using Global.Entities;
 
 using UnityEngine;
 using TPair = System.Collections.Generic.KeyValuePair < string, string >;
-using Buildings = System.Collections.Generic.List < BuildingSelection >;
-using Warriors = System.Collections.Generic.List < WarriorSelection >;
-using MercPacks = System.Collections.Generic.List < MercenaryPack >;
-using ModelsList = System.Collections.Generic.List < Model3D >;
 
 /// <summary>
 /// Drives the scripted tutorial battles. Each frame, one of the Update* methods advances a numbered
