@@ -555,8 +555,8 @@ public class ChooseSide : Stage
 			m_ChaosButtonAminPhase.IncrementCycled( fDeltaTime, Consts.UI.Button.CycledMovement.CycleTime.Default );
 			m_OrderButtonAminPhase.IncrementCycled( fDeltaTime, Consts.UI.Button.CycledMovement.CycleTime.Default );
 			// The commands the buttons to animate.
-			float chaosCyclePhase = (float)Math.PI * 2f * m_ChaosButtonAminPhase.Value;
-			float orderCyclePhase = (float)Math.PI * 2f * m_OrderButtonAminPhase.Value;
+			float chaosCyclePhase = (float)System.Math.PI * 2f * m_ChaosButtonAminPhase.Value;
+			float orderCyclePhase = (float)System.Math.PI * 2f * m_OrderButtonAminPhase.Value;
 			m_btnChaos.State( Button.EStableState.Normal ).PositionX = Screen.width - (Consts.UI.ChooseSide.OffsetFromSide + Mathf.Cos( orderCyclePhase ) * 3f * m_AmplitudePhase.Value) * FixX;
 			m_btnChaos.State( Button.EStableState.Normal ).PositionY = (Consts.UI.ChooseSide.OffsetFromTop + Mathf.Sin( orderCyclePhase * 2f ) * 11f * m_AmplitudePhase.Value) * FixY;
 			m_btnOrder.State( Button.EStableState.Normal ).PositionX = (Consts.UI.ChooseSide.OffsetFromSide + Mathf.Cos( chaosCyclePhase ) * 3f * m_AmplitudePhase.Value) * FixX;
