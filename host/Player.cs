@@ -358,7 +358,7 @@ public class Player
                     break;
                 case "tap":
                     Pointer(F(1), F(2), true);
-                    Wait(3 * Step);
+                    Wait(6 * Step);
                     Pointer(F(1), F(2), false);
                     Frame();
                     break;
@@ -418,7 +418,7 @@ public class Player
                 what = "sprite " + (sprite.Texture != null ? sprite.Texture.name : "(none)");
             else
                 continue;
-            output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}  {1:0},{2:0} {3:0}x{4:0}", what, x, y, w, h));
+            output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}  {1},{2} {3}x{4}", what, (int)MathF.Round(x), (int)MathF.Round(y), (int)MathF.Round(w), (int)MathF.Round(h)));
         }
         return output.ToString();
     }

@@ -1096,7 +1096,7 @@ namespace Global
                 public static class HoldDownToSelectTime
                 {
                     public const float Default = 0.1f;
-                    public const float ChooseSide = 0.2f;
+                    public const float ChooseSide = 0.15f;
                 }
 
                 public static class InitializationAnimTime
