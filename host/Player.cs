@@ -42,7 +42,7 @@ public class Player
     private static readonly (string part, int w, int h)[] ms_textureSizes =
     {
         ("PureWhite", 8, 8), ("Font", 256, 256), ("Frame", 128, 128), ("Background", 800, 480),
-        ("Page", 800, 480), ("Overlay", 800, 480), ("Btn", 128, 64),
+        ("Page", 800, 480), ("TextBox", 320, 128), ("Narrator", 128, 128), ("Btn", 128, 64),
     };
 
     private static readonly Type[] ms_placeholderTypes =
@@ -415,7 +415,7 @@ public class Player
                 what = "text \"" + text.Value.Replace("\n", "\\n") + "\"";
             }
             else if (e is Sprite2D sprite)
-                what = "sprite " + (sprite.Texture != null ? sprite.Texture.name : "(none)");
+                what = "sprite " + (sprite.Texture == null ? "(none)" : sprite.Texture.name.Length == 0 ? "(unnamed)" : sprite.Texture.name);
             else
                 continue;
             output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}  {1},{2} {3}x{4}", what, (int)MathF.Round(x), (int)MathF.Round(y), (int)MathF.Round(w), (int)MathF.Round(h)));

@@ -419,7 +419,7 @@ namespace Global
                 public static class ProjectilesTail
                 {
                     public const float MaxAlpha = 0.8f;
-                    public const int PathPositions = 8;
+                    public const int PathPositions = 6;
                     // One quad between each pair of path positions, two vertices per position.
                     public const int Quads = PathPositions - 1;
                     public const int Vertices = PathPositions * 2;
