@@ -41,12 +41,12 @@ namespace Global
         }
 
         /// <summary>
-        /// The largest value of the list, 0 for an empty list.
+        /// The largest value of the list, 0 for an empty list or none (a campaign started anew).
         /// </summary>
         public static int Max(List<int> values)
         {
             int nMax = 0;
-            for (int i = 0; i < values.Count; ++i)
+            for (int i = 0; values != null && i < values.Count; ++i)
             {
                 if (i == 0 || values[i] > nMax)
                 {
