@@ -1083,28 +1083,28 @@ public class Battle: Gameplay
 			if (bCanBuyKnights)
 			{
 				options = new List<float>(); options.Add(2.0f); options.Add(1.0f); options.Add(0.5f); // depends on number of towers
-				attackStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Knight, options);
+				attackStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Knight, options);
 			}
 
 			// B) defend myself
 			if (bCanBuildCottage)
 			{
 				options = new List<float>(); options.Add(7.0f); options.Add(5.0f); options.Add(1.0f);
-				attackStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Cottage, options);
+				attackStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Cottage, options);
 				options = new List<float>(); options.Add(1.0f); options.Add(4.0f); options.Add(6.0f);
-				attackStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_Cottage, options);
+				attackStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_Cottage, options);
 			}
 
 			if (bCanBuildGuardTower)
 			{
 				options = new List<float>(); options.Add(4.0f); options.Add(3.0f); options.Add(0.4f);
-				attackStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_GuardTower, options);
+				attackStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_GuardTower, options);
 			}
 
 			if (bCanBuildTemple)
 			{
 				options = new List<float>(); options.Add(6.0f); options.Add(2.0f); options.Add(0.1f);
-				attackStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Temple, options);
+				attackStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Temple, options);
 			}
 
 			mastermind.Add(attackStrategy);
@@ -1122,30 +1122,30 @@ public class Battle: Gameplay
 			if (bCanBuyMercenaries)
 			{
 				options = new List<float>(); options.Add(3.0f); options.Add(1.5f); options.Add(1.0f);
-				defenceStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Mercenary, options);
+				defenceStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Mercenary, options);
 			}
 			if (bCanBuyKnights)
 			{
 				options = new List<float>(); options.Add(2.0f); options.Add(1.0f); options.Add(0.5f);
-				defenceStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Knight, options);
+				defenceStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Knight, options);
 			}
 			if (bCanBuyPaladins)
 			{
 				options = new List<float>(); options.Add(0.1f); options.Add(0.0f);
-				defenceStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Paladin, options);
+				defenceStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Paladin, options);
 			}
 
 			// B) defend myself
 			if (bCanBuildGuardTower)
 			{
 				options = new List<float>(); options.Add(7.0f); options.Add(5.0f); options.Add(0.0f);
-				defenceStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_GuardTower, options);
+				defenceStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_GuardTower, options);
 			}
 
 			if (bCanBuildCottage)
 			{
 				options = new List<float>(); options.Add(12.0f); options.Add(8.0f); options.Add(0.0f);
-				defenceStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Cottage, options);
+				defenceStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Cottage, options);
 			}
 			mastermind.Add(defenceStrategy);
 		}
@@ -1162,18 +1162,18 @@ public class Battle: Gameplay
 			if (bCanBuyMercenaries)
 			{
 				options = new List<float>(); options.Add(3.0f); options.Add(2.5f); options.Add(1.0f);
-				warStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Mercenary, options);
+				warStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Mercenary, options);
 			}
 			if (bCanBuyKnights)
 			{
 				options = new List<float>(); options.Add(2.0f); options.Add(1.0f); options.Add(0.5f);
-				warStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Knight, options);
+				warStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Knight, options);
 			}
 
 			if (bCanBuyPaladins)
 			{
 				options = new List<float>(); options.Add(0.1f); options.Add(0.0f);
-				warStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Paladin, options);
+				warStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Paladin, options);
 			}
 
 			mastermind.Add(warStrategy);
@@ -1186,56 +1186,56 @@ public class Battle: Gameplay
 		if (bCanBuildCastle)
 		{
 			options = new List<float>(); options.Add(3.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_Castle, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_Castle, options);
 		}
 		if (bCanBuyMercenaries)
 		{
 			options = new List<float>(); options.Add(4.0f); options.Add(4.0f); options.Add(3.0f); options.Add(2.0f); options.Add(1.0f);
-			defaultStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Mercenary, options);
+			defaultStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Mercenary, options);
 		}
 
 		if (bCanBuyKnights)
 		{
 			options = new List<float>(); options.Add(3.0f); options.Add(1.0f);
-			defaultStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Knight, options);
+			defaultStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Knight, options);
 		}
 
 		if (bCanBuyPaladins)
 		{
 			options = new List<float>(); options.Add(1.0f); options.Add(0.5f);
-			defaultStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Paladin, options);
+			defaultStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Paladin, options);
 		}
 
 		if (bCanBuildGuardTower)
 		{
 			options = new List<float>(); options.Add(3.0f); options.Add(2.0f); options.Add(0.2f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_GuardTower, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_GuardTower, options);
 			options = new List<float>(); options.Add(2.0f); options.Add(5.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_GuardTower, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_GuardTower, options);
 		}
 
 		if (bCanBuildCannonTower)
 		{
 			options = new List<float>(); options.Add(2.0f); options.Add(1.5f); options.Add(1.0f); options.Add(0.2f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_CannonTower, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_CannonTower, options);
 			options = new List<float>(); options.Add(1.5f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_CannonTower, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_CannonTower, options);
 		}
 
 		if (bCanBuildTemple)
 		{
 			options = new List<float>(); options.Add(7.0f); options.Add(3.0f); options.Add(0.2f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Temple, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Temple, options);
 			options = new List<float>(); options.Add(2.0f); options.Add(4.0f); options.Add(6.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_Temple, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_Temple, options);
 		}
 
 		if (bCanBuildCottage)
 		{
 			options = new List<float>(); options.Add(10.0f); options.Add(8.0f); options.Add(7.0f); options.Add(3.0f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Cottage, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Cottage, options);
 			options = new List<float>(); options.Add(4.0f); options.Add(4.0f); options.Add(8.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_Cottage, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_Cottage, options);
 		}
 		mastermind.Add(defaultStrategy);
 
@@ -1278,34 +1278,34 @@ public class Battle: Gameplay
 			if (bCanBuyGoblins)
 			{
 				options = new List<float>(); options.Add(3.0f); options.Add(2.0f); options.Add(0.5f); // depends on number of towers
-				attackStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Goblin, options);
+				attackStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Goblin, options);
 			}
 
 			if (bCanBuyOrcs)
 			{
 				options = new List<float>(); options.Add(2.0f); options.Add(1.0f); options.Add(0.5f); // depends on number of towers
-				attackStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Orc, options);
+				attackStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Orc, options);
 			}
 
 			// B) defend myself
 			if (bCanBuildSlaughterhouse)
 			{
 				options = new List<float>(); options.Add(7.0f); options.Add(5.0f); options.Add(1.0f);
-				attackStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Slaughterhouse, options);
+				attackStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Slaughterhouse, options);
 				options = new List<float>(); options.Add(1.0f); options.Add(3.0f);
-				attackStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_Slaughterhouse, options);
+				attackStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_Slaughterhouse, options);
 			}
 
 			if (bCanBuildScoutTower)
 			{
 				options = new List<float>(); options.Add(4.0f); options.Add(3.0f); options.Add(0.4f);
-				attackStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_ScoutTower, options);
+				attackStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_ScoutTower, options);
 			}
 
 			if (bCanBuildSlavesCage)
 			{
 				options = new List<float>(); options.Add(4.0f); options.Add(1.0f); options.Add(0.4f);
-				attackStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_SlavesCage, options);
+				attackStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_SlavesCage, options);
 			}
 
 			mastermind.Add(attackStrategy);
@@ -1323,30 +1323,30 @@ public class Battle: Gameplay
 			if (bCanBuyGoblins)
 			{
 				options = new List<float>(); options.Add(3.0f); options.Add(1.5f); options.Add(1.0f);
-				defenceStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Goblin, options);
+				defenceStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Goblin, options);
 			}
 			if (bCanBuyOrcs)
 			{
 				options = new List<float>(); options.Add(2.0f); options.Add(0.5f);
-				defenceStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Orc, options);
+				defenceStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Orc, options);
 			}
 			if (bCanBuyMutants)
 			{
 				options = new List<float>(); options.Add(0.1f); options.Add(0.0f);
-				defenceStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Mutant, options);
+				defenceStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Mutant, options);
 			}
 
 			// B) defend myself
 			if (bCanBuildScoutTower)
 			{
 				options = new List<float>(); options.Add(7.0f); options.Add(5.0f); options.Add(0.0f);
-				defenceStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_ScoutTower, options);
+				defenceStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_ScoutTower, options);
 			}
 
 			if (bCanBuildSlaughterhouse)
 			{
 				options = new List<float>(); options.Add(12.0f); options.Add(8.0f); options.Add(0.0f);
-				defenceStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Slaughterhouse, options);
+				defenceStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Slaughterhouse, options);
 			}
 			mastermind.Add(defenceStrategy);
 		}
@@ -1363,18 +1363,18 @@ public class Battle: Gameplay
 			if (bCanBuyGoblins)
 			{
 				options = new List<float>(); options.Add(4.0f); options.Add(2.5f); options.Add(2.0f); options.Add(0.5f);
-				warStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Goblin, options);
+				warStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Goblin, options);
 			}
 			if (bCanBuyOrcs)
 			{
 				options = new List<float>(); options.Add(3.0f); options.Add(2.0f); options.Add(0.5f);
-				warStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Orc, options);
+				warStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Orc, options);
 			}
 
 			if (bCanBuyMutants)
 			{
 				options = new List<float>(); options.Add(0.1f); options.Add(0.0f);
-				warStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Mutant, options);
+				warStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Mutant, options);
 			}
 
 			mastermind.Add(warStrategy);
@@ -1387,57 +1387,57 @@ public class Battle: Gameplay
 		if (bCanBuildMainCamp)
 		{
 			options = new List<float>(); options.Add(4.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_MainCamp, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_MainCamp, options);
 		}
 
 		if (bCanBuyGoblins)
 		{
 			options = new List<float>(); options.Add(8.0f); options.Add(6.0f); options.Add(4.0f); options.Add(3.0f); options.Add(2.0f); options.Add(1.0f); options.Add(0.8f);
-			defaultStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Goblin, options);
+			defaultStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Goblin, options);
 		}
 
 		if (bCanBuyOrcs)
 		{
 			options = new List<float>(); options.Add(10.0f); options.Add(7.0f); options.Add(4.0f); options.Add(2.0f); options.Add(1.0f);
-			defaultStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Orc, options);
+			defaultStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Orc, options);
 		}
 
 		if (bCanBuyMutants)
 		{
 			options = new List<float>(); options.Add(5.0f); options.Add(3.0f); options.Add(2.0f); options.Add(1.0f); options.Add(0.5f);
-			defaultStrategy.AddOption(EStrategicOption.Buy, EMarketplaceItem.Warrior_Mutant, options);
+			defaultStrategy.AddOption(EStrategicOption.RecruitWarrior, EMarketplaceItem.Warrior_Mutant, options);
 		}
 
 		if (bCanBuildScoutTower)
 		{
 			options = new List<float>(); options.Add(6.0f); options.Add(5.0f); options.Add(3.6f); options.Add(1.7f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_ScoutTower, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_ScoutTower, options);
 			options = new List<float>(); options.Add(3.0f); options.Add(2.0f); options.Add(1.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_ScoutTower, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_ScoutTower, options);
 		}
 
 		if (bCanBuildPoisonTower)
 		{
 			options = new List<float>(); options.Add(5.0f); options.Add(5.0f); options.Add(3.0f); options.Add(0.5f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_PoisonTower, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_PoisonTower, options);
 			options = new List<float>(); options.Add(0.5f); options.Add(1.0f); options.Add(0.2f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_PoisonTower, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_PoisonTower, options);
 		}
 
 		if (bCanBuildSlavesCage)
 		{
 			options = new List<float>(); options.Add(4.0f); options.Add(3.0f); options.Add(2.0f); options.Add(1.0f); options.Add(0.2f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_SlavesCage, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_SlavesCage, options);
 			options = new List<float>(); options.Add(1.0f); options.Add(0.5f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_SlavesCage, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_SlavesCage, options);
 		}
 
 		if (bCanBuildSlaughterhouse)
 		{
 			options = new List<float>(); options.Add(10.0f); options.Add(8.0f); options.Add(3.0f); options.Add(1.0f);
-			defaultStrategy.AddOption(EStrategicOption.Build, EMarketplaceItem.Building_Slaughterhouse, options);
+			defaultStrategy.AddOption(EStrategicOption.ConstructBuilding, EMarketplaceItem.Building_Slaughterhouse, options);
 			options = new List<float>(); options.Add(1.0f); options.Add(3.0f); options.Add(6.0f);
-			defaultStrategy.AddOption(EStrategicOption.Plan, EMarketplaceItem.Building_Slaughterhouse, options);
+			defaultStrategy.AddOption(EStrategicOption.UpgradeBuilding, EMarketplaceItem.Building_Slaughterhouse, options);
 		}
 		mastermind.Add(defaultStrategy);
 

@@ -1037,7 +1037,7 @@ public class BattleInput
 								// From the helpers
 								bool bAsASpawn = levelObjModel.LevelObj == eLvlObjGrabbed
 									&& levelObjModel.Soul.Level < tierIdx && levelObjModel.HealthNow > 0f;
-								bool bAsErectionSpot = levelObjModel.LevelObj == ELevelObj.None && levelObjModel.Side == eSide
+								bool bAsErectionSpot = levelObjModel.LevelObj == ELevelObj.BuildingPlace && levelObjModel.Side == eSide
 									&&  levelObjModel.Side == eSide && eLvlObjGrabbed != ELevelObj.Castle
 									&& eLvlObjGrabbed != ELevelObj.MainCamp;
 								if (bAsASpawn || bAsErectionSpot)

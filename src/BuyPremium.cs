@@ -57,7 +57,7 @@ public class BuyPremium : Stage
 		Sprite2D spr = world.Sprites.Create();
 		spr.Texture = m_texBackground;
 		spr.ResizeToFullScreen();
-		spr.Depth = Entity2D.EDepth.D01_Background;
+		spr.Depth = (int)ChooseSide.EDepth.D01_Background;
 	
 		
 		
@@ -70,13 +70,13 @@ public class BuyPremium : Stage
 		sprPanel.Texture = m_texPanelForButtons;
 		sprPanel.ResizeToTextureFix();
 		sprPanel.CenterPos = new Vector2(Screen.width/2, Screen.height-sprPanel.Height/2);
-		sprPanel.Depth = Entity2D.EDepth.D10_Dialog;
+		sprPanel.Depth = (int)ChooseSide.EDepth.D11_Dialog;
 		
 		// "later" button
 		Sprite2D	sprBtnLater = world.Sprites.Create();
 		sprBtnLater.Texture = m_texBtnLater;
 		sprBtnLater.ResizeToTextureFix();
-		sprBtnLater.Depth = Entity2D.EDepth.D11_Buttons;
+		sprBtnLater.Depth = (int)ChooseSide.EDepth.D12_Buttons;
 		sprBtnLater.CenterPos = new Vector2(533*FixX,442*FixY);
 
 		m_btnLater = ButtonFactory.CreateMainMenuButton(sprBtnLater);
@@ -87,7 +87,7 @@ public class BuyPremium : Stage
 		Sprite2D	sprBtnPayPal = world.Sprites.Create();
 		sprBtnPayPal.Texture = m_texBtnPayPal;
 		sprBtnPayPal.ResizeToTextureFix();
-		sprBtnPayPal.Depth = Entity2D.EDepth.D11_Buttons;
+		sprBtnPayPal.Depth = (int)ChooseSide.EDepth.D12_Buttons;
 		sprBtnPayPal.CenterPos = new Vector2(318*FixX,442*FixY);
 		sprBtnPayPal.Alpha = 0f;	// initially invisible
 
@@ -125,7 +125,7 @@ public class BuyPremium : Stage
 		Rectangle2D	rect = world.Rectangles.Create();
 		rect.ResizeToFullScreen();
 		rect.Alpha = 0f;
-		rect.Depth = Entity2D.EDepth.D15_Fade;
+		rect.Depth = (int)ChooseSide.EDepth.D16_Fade;
 		m_fade = new Fade(rect);
 		m_fade.FinishedEvent += OnFadeFinished;
 		this.UpdateEvent += m_fade.Update;

@@ -357,10 +357,10 @@ public class ChooseSide : Stage
 				( m_btnOrder.Entity as Sprite2D ).Depth = (int)EDepth.D13_AboveButtons;
 				m_relatedFactionButtons.Remove( m_btnOrder );
 				m_btnChaos.Entity.Scale = m_btnChaos.State( Button.EStableState.Selected ).Scale;				
-				m_lockedEntitiesManager.Lock( new Touchable[] { m_btnOrder.Entity, m_btnChaos.Entity } );
-				m_lockedEntitiesManager.Lock( new Touchable[] { m_spriteBackground, m_btnChaos.Entity } );
-				m_lockedEntitiesManager.Lock( new Touchable[] { m_spriteFree, m_btnChaos.Entity } );
-				m_lockedEntitiesManager.Lock( new Touchable[] { m_spritePaid, m_btnChaos.Entity } );
+				m_lockedEntitiesManager.Lock( m_btnOrder.Entity, m_btnChaos.Entity );
+				m_lockedEntitiesManager.Lock( m_spriteBackground, m_btnChaos.Entity );
+				m_lockedEntitiesManager.Lock( m_spriteFree, m_btnChaos.Entity );
+				m_lockedEntitiesManager.Lock( m_spritePaid, m_btnChaos.Entity );
 			}
 			else
 			{
@@ -408,10 +408,10 @@ public class ChooseSide : Stage
 			( m_btnChaos.Entity as Sprite2D ).Depth = (int)EDepth.D13_AboveButtons;
 			m_relatedFactionButtons.Remove( m_btnChaos );
 			m_btnOrder.Entity.Scale = m_btnOrder.State( Button.EStableState.Selected ).Scale;		
-			m_lockedEntitiesManager.Lock( new Touchable[] { m_btnChaos.Entity, m_btnOrder.Entity } );
-			m_lockedEntitiesManager.Lock( new Touchable[] { m_spriteBackground, m_btnOrder.Entity } );
-			m_lockedEntitiesManager.Lock( new Touchable[] { m_spriteFree, m_btnOrder.Entity } );
-			m_lockedEntitiesManager.Lock( new Touchable[] { m_spritePaid, m_btnOrder.Entity } );
+			m_lockedEntitiesManager.Lock( m_btnChaos.Entity, m_btnOrder.Entity );
+			m_lockedEntitiesManager.Lock( m_spriteBackground, m_btnOrder.Entity );
+			m_lockedEntitiesManager.Lock( m_spriteFree, m_btnOrder.Entity );
+			m_lockedEntitiesManager.Lock( m_spritePaid, m_btnOrder.Entity );
 			Game.SoundSource.PlayOneShot( m_sndChoosenOrder );
 		}
 

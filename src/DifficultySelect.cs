@@ -368,7 +368,7 @@ public class DifficultySelect : Stage
 				
 				
 				Game.SoundSource.PlayOneShot(m_sndPlayGame);
-				if( Game.SharedState.GameVersionType == GameVersionType.Free ) {
+				if( Game.SharedState.GameVersionType == EGameVersionType.Full ) {
 					Game.HideAds ();
 				}
 			}

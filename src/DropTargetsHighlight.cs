@@ -32,7 +32,7 @@ public class DropTargetsHighlight
         if ( m_mainBuildingRangeModel == null )
         {
             ELevelObj eRangeBuilding =
-                ( m_battle.Game.SharedState.Side == ESide.Order ) ? ELevelObj.KingsTower : ELevelObj.ChaosTower;
+                ( m_battle.Game.SharedState.Side == ESide.Order ) ? ELevelObj.Castle : ELevelObj.MainCamp;
             LevelObjModel rangeBuilding = m_battle.Game.World.LevelObjs.FindFirstLevelObj( eRangeBuilding );
             
             if ( rangeBuilding != null )
@@ -333,7 +333,7 @@ public class DropTargetsHighlight
                                           listedLevelObj.Soul.Level < nMaxTierIfNotCastle && 
                                           listedLevelObj.HealthNow > 0;
                         // Construction sites take any building type except Castle and MainCamp.
-                        bool bIsNotConstructedYet = ( listedLevelObj.LevelObj == ELevelObj.ConstructionSite )
+                        bool bIsNotConstructedYet = ( listedLevelObj.LevelObj == ELevelObj.BuildingPlace )
                             && listedLevelObj.Side == targetBuildingSide &&
                             levelObjType != ELevelObj.Castle &&
                             levelObjType != ELevelObj.MainCamp;

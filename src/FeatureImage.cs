@@ -39,7 +39,7 @@ public class FeatureImage
         m_mainSprite = world.Sprites.Create();
         m_mainSprite.Texture = availableImages.GetRandomTexture();
         m_mainSprite.ResizeToTextureFix();
-        m_mainSprite.Depth = Entity2D.EDepth.D04_LowestPanel;
+        m_mainSprite.Depth = (int)ChooseSide.EDepth.D04_LowestPanel;
 
         RandomizeMovement();
         // Places the sprite at once, so it never shows at its default position before the first

@@ -361,7 +361,7 @@ public class Game : MonoBehaviour
             }
         }
 
-        SharedState.GameVersionType = bPremium ? EGameVersionType.Premium : EGameVersionType.Free;
+        SharedState.GameVersionType = bPremium ? EGameVersionType.Premium : EGameVersionType.Full;
     }
 
     public void SetGameVersionPremium()
@@ -622,7 +622,7 @@ public class Game : MonoBehaviour
     {
         Battle battle = StageManager.StageCurrent as Battle;
 
-        if (battle.BattleGUI.LoadingToPlay.State != LoadingToPlay.EState.Inactive)
+        if (battle.BattleGUI.LoadingToPlay.State != LoadingToPlay.EState.Idle)
         {
             if (battle.BattleGUI.LoadingToPlay.State == LoadingToPlay.EState.Active)
             {

@@ -955,9 +955,9 @@ public abstract class Gameplay : Stage
         // example, a cost of 100 at level 2, SellMult 0.5 and half health gives 50.
         int nGoldToEarn = Math.Max(1, Mathf.RoundToInt(min * building.Soul.Level * Global.Consts.Battle.LevelObjs.SellMult * healthPercent));
 
-        // The currency follows the local player's side (Gold for Order, Orite otherwise), not the
+        // The currency follows the local player's side (Gold for Order, Food otherwise), not the
         // side of the building.
-        EBattleResource gold = Game.SharedState.Side == ESide.Order ? EBattleResource.Gold : EBattleResource.Orite;
+        EBattleResource gold = Game.SharedState.Side == ESide.Order ? EBattleResource.Gold : EBattleResource.Food;
         m_gameResourcesCurrent.IncrementTowardsMax(gold, nGoldToEarn);
 
         // give a visual indicator of how much the user just sold for

@@ -292,7 +292,7 @@ public class LevelObjSoul : ModelSoul
 		ELevelObj eLevelObj = this.Model.LevelObj;
 		
 		// Can't apply any enchantment to not yet set level object
-		if (eLevelObj == ELevelObj.Unknown || eLevelObj == ELevelObj.Nothing)
+		if (eLevelObj == ELevelObj.Unknown || eLevelObj == ELevelObj.BuildingPlace)
 			return false;
 		
 		switch (eEnchantment)
@@ -1542,7 +1542,7 @@ public class LevelObjSoul : ModelSoul
 		ESide eSide = levelObjModel.Side;
 		
 		float fMaxHealth = this.Game.SharedState.ItemManager.GetLevelObjHealth(eLevelObj);
-		if (eSide != ESide.Unknown && eLevelObj != ELevelObj.Nothing)
+		if (eSide != ESide.Unknown && eLevelObj != ELevelObj.BuildingPlace)
 		{
 			if (fMaxHealth == -1)
 			{
@@ -1566,7 +1566,7 @@ public class LevelObjSoul : ModelSoul
 		}
 		
 		
-		if (eLevelObj == ELevelObj.Nothing)
+		if (eLevelObj == ELevelObj.BuildingPlace)
 		{
 			// Where the dust blows whereever it wants to ... no buildings, no resction, nature back
 			levelObjModel.Position = new Vector3(levelObjModel.Position.x, levelObjModel.Position.y, Global.Consts.Battle.OtherObjects.BuildingPlace.PosZ);

@@ -378,7 +378,7 @@ public class MainMenu : Stage
         // Each visit to the menu starts with a fade-in from the side's fade.
         m_fade.StartFading(Game.SharedState.Side, Fade.Type.FadeIn);
 
-        if (Game.SharedState.GameVersionType == EGameVersionType.Demo)
+        if (Game.SharedState.GameVersionType == EGameVersionType.Full)
         {
             Game.ShowAdsAtTheBottom();
         }
@@ -436,7 +436,7 @@ public class MainMenu : Stage
         else
         {
             // Ads are hidden in the demo whenever the player leaves through this panel.
-            if (Game.SharedState.GameVersionType == EGameVersionType.Demo)
+            if (Game.SharedState.GameVersionType == EGameVersionType.Full)
             {
                 Game.HideAds();
             }
@@ -540,7 +540,7 @@ public class MainMenu : Stage
         
         if (selectedButton == m_btnCampaign || selectedButton == m_btnQuit)
         {
-            if (Game.SharedState.GameVersionType == EGameVersionType.Demo)
+            if (Game.SharedState.GameVersionType == EGameVersionType.Full)
             {
                 Game.HideAds();
             }

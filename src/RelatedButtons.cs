@@ -273,7 +273,7 @@ public class RelatedButtons
                     m_btnLastClick = btnAtPoint;
                     
                     // Buttons that are not yet shown or are still animating in cannot be pressed.
-                    if(btnAtPoint.TransitionState != Button.ETransitionState.NotPresent &&
+                    if(btnAtPoint.TransitionState != Button.ETransitionState.Initial &&
                        btnAtPoint.TransitionState != Button.ETransitionState.Appearing )
                     {
                         btnToProcess = btnAtPoint;

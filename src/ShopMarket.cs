@@ -104,7 +104,7 @@ public class ShopMarket : Marketplace
 			bool bIsPointWithinItem = marketplaceItem.IsPointWithinItem(fOffsetY, nX, nY);
 			if (bIsPointWithinItem == true)
 			{
-				if (marketplaceItem.State == EMarketplaceItemState.Normal)
+				if (marketplaceItem.State == MarketplaceItem.EState.Normal)
 					return EMarketplaceSelect.Item;
 				else
 					break;

@@ -25,7 +25,7 @@ public class SpellsManager
 	{
 		// Every spell type starts at a count of 0, so the indexer in Add and GetSpellsEffect never
 		// misses a key.
-		for (int i = (int)ESpell.Invalid + 1; i < (int)ESpell.Max; i++)
+		for (int i = (int)ESpell.Unknown + 1; i < (int)ESpell.MAX; i++)
 		{
 			m_spellsCount.Add((ESpell)i, 0);
 		}

@@ -117,7 +117,7 @@ public abstract class Strategist
                     case EMarketplaceItemType.Building:
                         {
                             ELevelObj eLevelObj = Marketplace.GetLevelObjType(m_eNextItemToBuy);
-                            LevelObj lo = m_battle.GetLevelObjPrefab(eLevelObj);
+                            GameObject lo = m_battle.GetLevelObjPrefab(eLevelObj);
                             bPurchased = m_battle.TryBuild(lo, m_keyLevelObj);
                             break;
                         }

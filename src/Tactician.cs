@@ -203,7 +203,7 @@ public class Tactician
 	
 	protected bool IsNowBestTimeToAttack()
 	{
-		EDayTime eBestTimeToAttack = ( m_eOurSide == ESide.Order) ? EDayTime.Day : EDayTime.Night;
+		EDayTime eBestTimeToAttack = ( m_eOurSide == ESide.Order) ? EDayTime.Noon : EDayTime.Night;
 		
 		// No attack timing is allowed until the initial 31 s wait has filled.
 		bool bBestTimeToAttack = m_initialWaitPhase.IsAtMax() && m_battle.GameTime.CurrentDayTime == eBestTimeToAttack;
@@ -213,8 +213,8 @@ public class Tactician
 	
 	protected bool IsNowOKTimeToAttack()
 	{
-		EDayTime eGoodTimeToAttack = ( m_eOurSide == ESide.Order) ? EDayTime.Dawn : EDayTime.Dusk;
-		EDayTime eOKTimeToAttack = ( m_eOurSide == ESide.Order) ? EDayTime.Dusk : EDayTime.Dawn;
+		EDayTime eGoodTimeToAttack = ( m_eOurSide == ESide.Order) ? EDayTime.Morning : EDayTime.Evening;
+		EDayTime eOKTimeToAttack = ( m_eOurSide == ESide.Order) ? EDayTime.Evening : EDayTime.Morning;
 		
 		// For example, at Difficulty 0.6 the good period qualifies once its phase exceeds 0.5, and
 		// the OK period qualifies only while its phase is below 0.15. Higher difficulty widens the

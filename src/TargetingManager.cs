@@ -91,7 +91,7 @@ public class TargetingManager
 		{
 			return false;
 		}
-		if (targetModel.LevelObj == ELevelObj.Invalid)
+		if (targetModel.LevelObj == ELevelObj.Unknown)
 		{
 			return false;
 		}

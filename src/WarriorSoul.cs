@@ -491,6 +491,22 @@ public class WarriorSoul : ModelSoul
     }
 
     /// <summary>
+    /// Moves the position out of an obstacle it overlaps, away from the obstacle's centre, and
+    /// tells whether it overlapped.
+    /// </summary>
+    protected bool PushAway(ref Vector2 rvWarriorPosition, Model obstacle)
+    {
+        Vector2 vFromObstacle = rvWarriorPosition - new Vector2(obstacle.Position.x, obstacle.Position.y);
+        float fMinDistance = this.Model.Radius + obstacle.Radius;
+        if (!obstacle.CollisionEnabled || vFromObstacle.sqrMagnitude >= fMinDistance * fMinDistance)
+        {
+            return false;
+        }
+        rvWarriorPosition += vFromObstacle.normalized * (fMinDistance - vFromObstacle.magnitude);
+        return true;
+    }
+
+    /// <summary>
     /// The warrior's own collision is switched off during the loop so PushAway does not count it as
     /// its own obstacle. The previous setting is restored afterwards.
     /// </summary>
@@ -1139,7 +1155,7 @@ public class WarriorSoul : ModelSoul
                                 // An unenchanted building is scaled by the Armour enchantment
                                 // effect for the experience amount. The damage already dealt is
                                 // left unchanged.
-                                if (enemyBuilding.Enchantment == EEnchantment.None)
+                                if (enemyBuilding.Enchantment == EEnchantment.Unknown)
                                 {
                                     fGoldDamage *= this.Game.SharedState.ItemManager.GetEnchantmentEffect(EEnchantment.Armour, Global.Consts.Battle.Enchantments.Effect.Armour);
                                 }
@@ -1321,7 +1337,7 @@ public class WarriorSoul : ModelSoul
                     DeadWarriorSoul myDeadWarriorSoul = m_game.World.DeadWarriorSoulsManager.SpawnNewSoul(soulPosition, warriorData, this); 
                     if(myDeadWarriorSoul != null)
                     {
-                        ELevelObj eSide = (this.Model.Side == ESide.Order) ? ELevelObj.IonCannon : ELevelObj.TeslaCoil;
+                        ELevelObj eSide = (this.Model.Side == ESide.Order) ? ELevelObj.Castle : ELevelObj.MainCamp;
                         float fResurrectTime = 0.0f;
                         LevelObjModel buildingModel = m_game.World.LevelObjs.FindFirstLevelObj(eSide);
                         if (buildingModel != null)
