@@ -12,7 +12,7 @@ public class GameResources
     //-----------------------------------------------------------------
     #region Fields
 
-    protected List< float> m_allGameResources = new List< float>( (int)EGameResource.COUNT);
+    protected List< float> m_allGameResources = new List< float>( (int)EGameResource.MAX);
     
     #endregion
 
@@ -22,7 +22,7 @@ public class GameResources
 
     public GameResources()
     {
-        for( int nIndex = 0; nIndex < (int)EGameResource.COUNT; ++nIndex)
+        for( int nIndex = 0; nIndex < (int)EGameResource.MAX; ++nIndex)
             m_allGameResources.Add( 0.0f);
     }
 
@@ -191,7 +191,7 @@ public class GameResources
     {
         float fModifier = fDeltaTime / Global.Consts.Gameplay.Time.DayTimeDuration;
 
-        for( int nIndex = 0; nIndex < (int)EGameResource.COUNT; ++nIndex)
+        for( int nIndex = 0; nIndex < (int)EGameResource.MAX; ++nIndex)
         {
             float fNightModifier = 1.0f;
 

@@ -527,7 +527,7 @@ public class LevelObjSoul : ModelSoul
 					{
 						FlyingResourcesText flyingGoldText = m_game.World.FlyingResourcesTexts.Create();
 						Vector3 vPosition = this.Model.Position;
-						flyingGoldText.Setup(vPosition, EBattleResource.Gold, nGold);
+						flyingGoldText.Setup(vPosition, EBattleResource.Gold, nGold, 4);
 					}
 				}
 			}
@@ -544,7 +544,7 @@ public class LevelObjSoul : ModelSoul
 					{
 						FlyingResourcesText flyingFoodText = m_game.World.FlyingResourcesTexts.Create();
 						Vector3 vPosition = this.Model.Position;
-						flyingFoodText.Setup(vPosition, EBattleResource.Food, nFood);
+						flyingFoodText.Setup(vPosition, EBattleResource.Food, nFood, 4);
 					}
 				}
 			}
@@ -967,7 +967,7 @@ public class LevelObjSoul : ModelSoul
 		{
 			FlyingResourcesText flyingResourcesText = m_gameplay.Game.World.FlyingResourcesTexts.Create();
 			Vector3 vPosition = this.Model.Position + new Vector3(0, 0, this.Model.Height * Global.Consts.UI.FlyingResourcesText.InitialLevelObjHeightMult);
-			flyingResourcesText.Setup(vPosition, eResource, amountGained);
+			flyingResourcesText.Setup(vPosition, eResource, amountGained, 4);
 		}
 	}
 	
@@ -1092,7 +1092,7 @@ public class LevelObjSoul : ModelSoul
 				{
 					FlyingResourcesText flyingFoodText = m_game.World.FlyingResourcesTexts.Create();
 					Vector3 vPosition = this.Model.Position;
-					flyingFoodText.Setup(vPosition, EBattleResource.Food, foodTo2dp);
+					flyingFoodText.Setup(vPosition, EBattleResource.Food, foodTo2dp, 4);
 				}
 			}
 			
