@@ -292,7 +292,7 @@ public class LevelObjSoul : ModelSoul
 		ELevelObj eLevelObj = this.Model.LevelObj;
 		
 		// Can't apply any enchantment to not yet set level object
-		if (eLevelObj == ELevelObj.Unknown || eLevelObj == ELevelObj.Nothing)
+		if (eLevelObj == ELevelObj.Unknown || eLevelObj == ELevelObj.BuildingPlace)
 			return false;
 		
 		switch (eEnchantment)
@@ -527,7 +527,7 @@ public class LevelObjSoul : ModelSoul
 					{
 						FlyingResourcesText flyingGoldText = m_game.World.FlyingResourcesTexts.Create();
 						Vector3 vPosition = this.Model.Position;
-						flyingGoldText.Setup(vPosition, EBattleResource.Gold, nGold);
+						flyingGoldText.Setup(vPosition, EBattleResource.Gold, nGold, 4);
 					}
 				}
 			}
@@ -544,7 +544,7 @@ public class LevelObjSoul : ModelSoul
 					{
 						FlyingResourcesText flyingFoodText = m_game.World.FlyingResourcesTexts.Create();
 						Vector3 vPosition = this.Model.Position;
-						flyingFoodText.Setup(vPosition, EBattleResource.Food, nFood);
+						flyingFoodText.Setup(vPosition, EBattleResource.Food, nFood, 4);
 					}
 				}
 			}
@@ -967,7 +967,7 @@ public class LevelObjSoul : ModelSoul
 		{
 			FlyingResourcesText flyingResourcesText = m_gameplay.Game.World.FlyingResourcesTexts.Create();
 			Vector3 vPosition = this.Model.Position + new Vector3(0, 0, this.Model.Height * Global.Consts.UI.FlyingResourcesText.InitialLevelObjHeightMult);
-			flyingResourcesText.Setup(vPosition, eResource, amountGained);
+			flyingResourcesText.Setup(vPosition, eResource, amountGained, 4);
 		}
 	}
 	
@@ -1092,7 +1092,7 @@ public class LevelObjSoul : ModelSoul
 				{
 					FlyingResourcesText flyingFoodText = m_game.World.FlyingResourcesTexts.Create();
 					Vector3 vPosition = this.Model.Position;
-					flyingFoodText.Setup(vPosition, EBattleResource.Food, foodTo2dp);
+					flyingFoodText.Setup(vPosition, EBattleResource.Food, foodTo2dp, 4);
 				}
 			}
 			
@@ -1542,7 +1542,7 @@ public class LevelObjSoul : ModelSoul
 		ESide eSide = levelObjModel.Side;
 		
 		float fMaxHealth = this.Game.SharedState.ItemManager.GetLevelObjHealth(eLevelObj);
-		if (eSide != ESide.Unknown && eLevelObj != ELevelObj.Nothing)
+		if (eSide != ESide.Unknown && eLevelObj != ELevelObj.BuildingPlace)
 		{
 			if (fMaxHealth == -1)
 			{
@@ -1566,7 +1566,7 @@ public class LevelObjSoul : ModelSoul
 		}
 		
 		
-		if (eLevelObj == ELevelObj.Nothing)
+		if (eLevelObj == ELevelObj.BuildingPlace)
 		{
 			// Where the dust blows whereever it wants to ... no buildings, no resction, nature back
 			levelObjModel.Position = new Vector3(levelObjModel.Position.x, levelObjModel.Position.y, Global.Consts.Battle.OtherObjects.BuildingPlace.PosZ);
