@@ -393,8 +393,9 @@ public class Player
         return output.ToString();
     }
 
-    /// <summary>What the screen shows, from the list the game renders: each visible text and
-    /// sprite, lowest first, with its rect (left, top, width, height) from the top-left.</summary>
+    /// <summary>What the screen shows, from the list the game renders: each visible text, sprite
+    /// and plain rectangle (fades, bars), lowest first, with its left, top, width and height in
+    /// pixels from the top-left.</summary>
     public string ScreenText()
     {
         var output = new StringBuilder();
@@ -417,7 +418,7 @@ public class Player
             else if (e is Sprite2D sprite)
                 what = "sprite " + (sprite.Texture == null ? "(none)" : sprite.Texture.name.Length == 0 ? "(unnamed)" : sprite.Texture.name);
             else
-                continue;
+                what = string.Format(CultureInfo.InvariantCulture, "rect alpha {0:0.##}", e.Alpha);
             output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}  {1},{2} {3}x{4}", what, (int)MathF.Round(x), (int)MathF.Round(y), (int)MathF.Round(w), (int)MathF.Round(h)));
         }
         return output.ToString();
