@@ -177,9 +177,12 @@ public class Player
             new GameObject(name).AddComponent<ValidMarketplaceItems>().m_validItemsArray = (EMarketplaceItem[])allItems.Clone();
 
         var settings = new GameObject("InitialSettings");
-        settings.AddComponent<InitialSettings>().m_difficulty = 0f;
+        settings.AddComponent<InitialSettings>();
         if (bQuickGame)
+        {
+            settings.GetComponent<InitialSettings>().m_difficulty = 0f;
             settings.AddComponent<InitialSettings>().m_difficulty = 1f;
+        }
 
         LevelObj("Castle", ELevelObj.Castle, ESide.Order, new Vector3(-30, 0, 0));
         LevelObj("MainCamp", ELevelObj.MainCamp, ESide.Chaos, new Vector3(30, 0, 0));
@@ -214,7 +217,7 @@ public class Player
             if (value != null && !(value is Array a && a.Length == 0))
                 continue;
             Type t = f.FieldType;
-            string side = f.Name.Contains("Chaos") || behaviour.name.Contains("Chaos") ? "Chaos" : "Order";
+            string side = f.Name.Contains("Chaos") ? "Chaos" : "Order";
             if (t.IsArray && ms_placeholderTypes.Contains(t.GetElementType()))
             {
                 string[] names = ms_prefabEnums.TryGetValue(f.Name, out Type e)
