@@ -380,6 +380,8 @@ public class Player
                     Input.PressKey(Enum.Parse<KeyCode>(w[1], true));
                     Frame();
                     break;
+                case "quit":
+                    break;
                 case "screen":
                     output.Append(ScreenText());
                     break;
