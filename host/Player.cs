@@ -272,7 +272,7 @@ public class Player
         {
             go.AddComponent<Animation>();
             var mesh = new GameObject("Mesh");
-            mesh.AddComponent<SkinnedMeshRenderer>();
+            mesh.AddComponent<SkinnedMeshRenderer>().bones = new[] { mesh.transform };
             mesh.transform.parent = go.transform;
         }
         else

@@ -796,9 +796,7 @@ public class LevelObjSoul : ModelSoul
 			}
 			if (warriorModel == null)
 			{
-				// The search is passed this building's own side, so the manager presumably finds
-				// opponents of that side.
-				warriorModel = m_god.World.Warriors.FindAnyWarriorWithinRange(new Vector2(this.Model.Position.x, this.Model.Position.y), fFiringRange, eWarriorSide);
+				warriorModel = m_god.World.Warriors.FindAnyWarriorWithinRange(new Vector2(this.Model.Position.x, this.Model.Position.y), fFiringRange, eOtherSide);
 			}
 		}
 		
@@ -807,7 +805,7 @@ public class LevelObjSoul : ModelSoul
 			Vector2 position = new Vector2(this.Model.Position.x, this.Model.Position.y);
 			// As a last resort the nearest enemy building is taken, and only if it lies within
 			// firing range.
-			levelObjModel = m_god.World.LevelObjs.FindNearestBuilding(position, eWarriorSide);
+			levelObjModel = m_god.World.LevelObjs.FindNearestBuilding(position, eOtherSide);
 			if (levelObjModel != null)
 			{
 				if ((levelObjModel.Position - this.Model.Position).magnitude > fFiringRange)

@@ -139,6 +139,7 @@ public class WorldLevelObjManager
 	/// </summary>
 	public void Destroy(LevelObjModel model)
 	{
+		model.Soul.HideGUI();
 		m_soulKeeper.DestroyLevelObjSoul(model.Soul);
 		model.Soul = null;
 		model.GameObject.SetActiveRecursively(false);
