@@ -38,6 +38,15 @@ public class Player
         { "m_prfbTowerProjectiles", typeof(EProjectile) },
     };
 
+    /// <summary>Texture2D[] fields indexed by a side's own enum: (Order enum, Chaos enum); the
+    /// placeholders take its names, so the screen listing says which item or button a sprite is.</summary>
+    private static readonly Dictionary<string, (Type order, Type chaos)> ms_sideEnums = new Dictionary<string, (Type, Type)>
+    {
+        { "m_texAllMarketplaceItems", (typeof(EMarketplaceOrderItemPic), typeof(EMarketplaceChaosItemPic)) },
+        { "m_texAllMarketplacePriceTags", (typeof(EMarketplaceOrderPriceTagPic), typeof(EMarketplaceChaosPriceTagPic)) },
+        { "m_texAllGUIPics", (typeof(EOrderGameplayGUIPics), typeof(EChaosGameplayGUIPics)) },
+    };
+
     /// <summary>Placeholder sizes by a part of the field name; the first match wins.</summary>
     private static readonly (string part, int w, int h)[] ms_textureSizes =
     {
@@ -141,7 +150,7 @@ public class Player
             }
             if (stage is Gameplay gameplay && side == "Order" && !scene.StartsWith("QuickDuel"))
                 gameplay.m_bTutorial = scene.EndsWith("Map0") || scene.EndsWith("Map1");
-            FillInspectorFields(stage);
+            FillInspectorFields(stage, side);
         }
 
         if (scene.StartsWith("MainMenu"))
@@ -184,12 +193,14 @@ public class Player
             settings.AddComponent<InitialSettings>().m_difficulty = 1f;
         }
 
-        LevelObj("Castle", ELevelObj.Castle, ESide.Order, new Vector3(-30, 0, 0));
-        LevelObj("MainCamp", ELevelObj.MainCamp, ESide.Chaos, new Vector3(30, 0, 0));
+        // Unity's y is up: a ground position (x, y) is given as (x, 0, y). The places lie between
+        // the main buildings, on the ground the opening camera shows above the marketplace.
+        LevelObj("Castle", ELevelObj.Castle, ESide.Order, new Vector3(-20, 0, 0));
+        LevelObj("MainCamp", ELevelObj.MainCamp, ESide.Chaos, new Vector3(20, 0, 0));
         for (int i = 0; i < 3; i++)
         {
-            LevelObj("OrderPlace" + i, ELevelObj.BuildingPlace, ESide.Order, new Vector3(-18, 0, (i - 1) * 12));
-            LevelObj("ChaosPlace" + i, ELevelObj.BuildingPlace, ESide.Chaos, new Vector3(18, 0, (i - 1) * 12));
+            LevelObj("OrderPlace" + i, ELevelObj.BuildingPlace, ESide.Order, new Vector3(-12, 0, 8 - i * 7));
+            LevelObj("ChaosPlace" + i, ELevelObj.BuildingPlace, ESide.Chaos, new Vector3(12, 0, 8 - i * 7));
         }
     }
 
@@ -209,7 +220,7 @@ public class Player
     // ---------------------------------------------------------------- inspector placeholders
 
     /// <summary>Gives every public field the game leaves null a blank placeholder of its type.</summary>
-    private static void FillInspectorFields(MonoBehaviour behaviour)
+    private static void FillInspectorFields(MonoBehaviour behaviour, string sceneSide)
     {
         foreach (FieldInfo f in behaviour.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
@@ -220,7 +231,10 @@ public class Player
             string side = f.Name.Contains("Chaos") ? "Chaos" : "Order";
             if (t.IsArray && ms_placeholderTypes.Contains(t.GetElementType()))
             {
-                string[] names = ms_prefabEnums.TryGetValue(f.Name, out Type e)
+                Type e = ms_prefabEnums.GetValueOrDefault(f.Name);
+                if (ms_sideEnums.TryGetValue(f.Name, out var sideEnums))
+                    e = sceneSide == "Chaos" ? sideEnums.chaos : sideEnums.order;
+                string[] names = e != null
                     ? Enum.GetNames(e).Where(n => n != "Unknown").ToArray()
                     : Enumerable.Range(0, ms_arrayLengths.TryGetValue(f.Name, out int n) ? n : 4).Select(i => f.Name + i).ToArray();
                 Array array = Array.CreateInstance(t.GetElementType(), names.Length);
@@ -407,6 +421,17 @@ public class Player
         World world = Game?.World;
         if (world == null || Game.StageManager.StageCurrent == null)
             return output.ToString();
+        if (world.LevelObjs != null && world.ActiveCamera != null)
+        {
+            // The buildings on the field (models, not sprites): where their ground centre shows.
+            foreach (LevelObjModel m in world.LevelObjs.ListAll)
+            {
+                Vector3 p = world.ActiveCamera.GetWorldToScreen(m.Position).Value;
+                if (p.z > 0 && p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
+                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "building {0} {1} level {2} health {3}  at {4},{5}",
+                        m.LevelObj, m.Side, m.Soul.Level, (int)m.HealthNow, (int)p.x, (int)p.y));
+            }
+        }
         foreach (Entity2D e in world.AllRenderableEntities2DList.OrderBy(e => e.Depth).ToList())
         {
             float w = e.Width * e.Scale, h = e.Height * e.Scale;
