@@ -423,13 +423,16 @@ public class Player
             return output.ToString();
         if (world.LevelObjs != null && world.ActiveCamera != null)
         {
-            // The buildings on the field (models, not sprites): where their ground centre shows.
-            foreach (LevelObjModel m in world.LevelObjs.ListAll)
+            // The buildings and warriors on the field (models, not sprites): where their ground
+            // centre shows.
+            var models = world.LevelObjs.ListAll.Select(m => ("building " + m.LevelObj + " " + m.Side + " level " + m.Soul.Level, (Model)m))
+                .Concat(world.Warriors.ListAll.Select(m => ("warrior " + m.Warrior + " " + m.Side, (Model)m)));
+            foreach (var (what, m) in models.ToList())
             {
                 Vector3 p = world.ActiveCamera.GetWorldToScreen(m.Position).Value;
                 if (p.z > 0 && p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
-                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "building {0} {1} level {2} health {3}  at {4},{5}",
-                        m.LevelObj, m.Side, m.Soul.Level, (int)m.HealthNow, (int)p.x, (int)p.y));
+                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0} health {1}  at {2},{3}",
+                        what, (int)m.HealthNow, (int)p.x, (int)p.y));
             }
         }
         foreach (Entity2D e in world.AllRenderableEntities2DList.OrderBy(e => e.Depth).ToList())

@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A campaign battle played with typed commands, on the host's battle map.</summary>
+public class BattleTests
+{
+    /// <summary>StoryOrderMap2 as the campaign starts it once map 1 is won (tutorials done), after
+    /// the loading panel's Play.</summary>
+    private static Player StartMap2()
+    {
+        var p = new Player();
+        p.LoadScene("StoryOrderMap2");
+        SharedState s = GameObject.Find("NewSharedState").GetComponent<SharedState>();
+        s.Side = ESide.Order;
+        s.GameType = EGameType.Campaign;
+        s.MapNumber = 2;
+        s.OrderCompletedMaps.Add(1);
+        s.FinishedBasicTutorial = s.FinishedCombatTutorial = true;
+        p.Wait(1f);
+        p.Do("tap " + At(p, "sprite m_texBtnPlay"));
+        p.Wait(1f);
+        return p;
+    }
+
+    private static Battle Battle(Player p) { return (Battle)p.Game.StageManager.StageCurrent; }
+    private static SharedState Shared(Player p) { return p.Game.SharedState; }
+    private static float Gold(Player p) { return Battle(p).GameResourcesCurrent.GetResource(EBattleResource.Gold); }
+
+    /// <summary>Where the screen listing shows the first line that starts with the given words: a
+    /// sprite's centre or a model's ground point, as "X Y"; null if nothing shows.</summary>
+    private static string At(Player p, string what)
+    {
+        string line = p.ScreenText().Split('\n').FirstOrDefault(l => l.StartsWith(what + " "));
+        if (line == null)
+            return null;
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (!line.StartsWith("sprite"))
+            return w[^1].Replace(',', ' ');
+        int[] xy = w[^2].Split(',').Select(int.Parse).ToArray();
+        int[] size = w[^1].Split('x').Select(int.Parse).ToArray();
+        return (xy[0] + size[0] / 2) + " " + (xy[1] + size[1] / 2);
+    }
+
+    /// <summary>Drags the item from the marketplace onto the place and lets the market settle.</summary>
+    private static void Buy(Player p, string item, string onto)
+    {
+        p.Do("drag " + At(p, "sprite " + item) + " " + onto);
+        p.Wait(1f);
+    }
+
+    [Fact]
+    public void TheCampaignButtonStartsTheCombatTutorialWithItsStory()
+    {
+        var p = new Player();
+        p.LoadScene(Player.FirstScene);
+        p.Wait(8f);
+        p.Do("tap 200 240");
+        p.Wait(3f);
+        p.Do("tap 570 90");
+        p.Wait(3f);
+        Assert.Equal("StoryOrderMap1", p.SceneName);
+        Assert.Contains("m_texBtnPlay", p.ScreenText());
+
+        p.Do("tap " + At(p, "sprite m_texBtnPlay"));
+        p.Wait(3f);
+        Assert.Contains("\"Hello again! Let's learn\"", p.ScreenText());
+        p.Do("tap 400 240");
+        p.Wait(2f);
+        Assert.Contains("This indicator shows the", p.ScreenText());
+        p.Do("tap 400 240");
+        p.Wait(2f);
+        Assert.Contains("Let's attack when it", p.ScreenText());
+        Assert.True(Battle(p).CombatTutorial);
+    }
+
+    [Fact]
+    public void DraggingItemsUpBuysBuildingsLevelsAndWarriorsAndRefusesWhatCannotBePaid()
+    {
+        Player p = StartMap2();
+        Battle battle = Battle(p);
+        string place = At(p, "building BuildingPlace Order");
+        Buy(p, "Building_Cottage", place);
+        Assert.Equal(100, Shared(p).ResourcesSpent);
+        Assert.Contains("building Cottage Order level 1", p.ScreenText());
+
+        Buy(p, "Warrior_Mercenary", At(p, "building Castle"));
+        Assert.Equal(150, Shared(p).ResourcesSpent);
+        Assert.Equal(5, p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.Castle).Soul.AllWarriorsWaiting.List.Count);
+
+        // The same building dropped onto itself raises its level.
+        p.Wait(20f);
+        Assert.True(Gold(p) >= 500, "gold " + Gold(p));
+        Buy(p, "Building_Castle", At(p, "building Castle"));
+        Assert.Contains("building Castle Order level 2", p.ScreenText());
+        Assert.Equal(650, Shared(p).ResourcesSpent);
+
+        // The cannon tower costs more than the gold left: it stays in the market.
+        Assert.True(Gold(p) < 250);
+        Buy(p, "Building_CannonTower", At(p, "building BuildingPlace Order"));
+        Assert.Equal(650, Shared(p).ResourcesSpent);
+        Assert.DoesNotContain("building CannonTower", p.ScreenText());
+    }
+
+    [Fact]
+    public void EnchantmentsGoOntoBuildingsAndSpellsOntoOwnWarriors()
+    {
+        Player p = StartMap2();
+        LevelObjModel castle = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.Castle);
+        Buy(p, "Enchantment_Explosives", At(p, "building Castle"));
+        Assert.Equal(EEnchantment.Explosives, castle.Soul.Enchantment);
+        Assert.Equal(150, Shared(p).ResourcesSpent);
+
+        // At noon the attack button sends the castle's warriors out.
+        p.Wait(60f);
+        p.Do("tap " + At(p, "sprite AttackBtn"));
+        p.Wait(2f);
+        p.Do("drag 700 470 300 470");
+        p.Wait(1f);
+        WarriorModel warrior = p.Game.World.Warriors.List(ESide.Order).First();
+        Buy(p, "Spell_Heal", At(p, "warrior " + warrior.Warrior + " Order"));
+        Assert.Equal(250, Shared(p).ResourcesSpent);
+    }
+}
