@@ -122,4 +122,88 @@ public class BattleTests
         Buy(p, "Spell_Heal", At(p, "warrior " + warrior.Warrior + " Order"));
         Assert.Equal(250, Shared(p).ResourcesSpent);
     }
+
+    [Fact]
+    public void TapsSelectAndSellOwnBuildingsTargetEnemyOnesAndTheAttackButtonTogglesSpawning()
+    {
+        Player p = StartMap2();
+        Battle battle = Battle(p);
+        Buy(p, "Building_Cottage", At(p, "building BuildingPlace Order"));
+        p.Wait(10f);
+        p.Do("tap " + At(p, "building Cottage"));
+        p.Wait(1f);
+        Assert.Contains("sprite m_texBtnSell", p.ScreenText());
+        p.Do("tap " + At(p, "sprite m_texBtnSell"));
+        Assert.Contains("text \"+50\"", p.ScreenText());
+        p.Wait(3f);
+        Assert.DoesNotContain("building Cottage", p.ScreenText());
+
+        // Noon: the attack button sends the warriors out; a tap on the enemy's main camp, brought
+        // into view by dragging the ground, makes them run at it.
+        p.Wait(45f);
+        Assert.False(battle.SpawnOrderWarriors);
+        p.Do("tap " + At(p, "sprite AttackBtn"));
+        Assert.True(battle.SpawnOrderWarriors);
+        p.Wait(3f);
+        p.Do("drag 600 150 300 150");
+        p.Wait(1f);
+        p.Do("tap " + At(p, "building MainCamp"));
+        LevelObjModel mainCamp = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.MainCamp);
+        Assert.Contains(mainCamp, battle.TargetingManager.m_targetedChaosModelsList);
+        Assert.Contains(p.Game.World.Warriors.List(ESide.Order), w => (w.Soul.Waypoint as AttackWaypoint)?.Target == mainCamp.Soul);
+
+        Assert.Null(At(p, "sprite AttackBtn"));
+        p.Do("tap " + At(p, "sprite DefenseBtn"));
+        Assert.False(battle.SpawnOrderWarriors);
+    }
+
+    [Fact]
+    public void EscapePausesAndResumesRestartReloadsTheMapAndGivingUpIsADefeat()
+    {
+        Player p = StartMap2();
+        Battle battle = Battle(p);
+        p.Do("key Escape");
+        p.Wait(1f);
+        Assert.Equal(EGameState.Paused, battle.GameState);
+        Assert.Contains("sprite m_texBtnPauseResume", p.ScreenText());
+        p.Do("key Escape");
+        Assert.Equal(EGameState.Playing, battle.GameState);
+
+        p.Do("key Escape");
+        p.Wait(1f);
+        p.Do("tap " + At(p, "sprite m_texBtnPauseRestart"));
+        p.Wait(2f);
+        Assert.Equal("StoryOrderMap2", p.SceneName);
+        Assert.NotSame(battle, Battle(p));
+        Assert.Contains("sprite m_texBtnPlay", p.ScreenText());
+
+        p.Do("tap " + At(p, "sprite m_texBtnPlay"));
+        p.Wait(1f);
+        p.Do("key Escape");
+        p.Wait(1f);
+        p.Do("tap " + At(p, "sprite m_texBtnPauseGiveUp"));
+        p.Wait(2f);
+        Assert.Equal("EndGameOrder", p.SceneName);
+        Assert.Equal(ELastGame.Defeat, Shared(p).LastGame);
+        Assert.Contains("text \"Defeat\"", p.ScreenText());
+    }
+
+    [Fact]
+    public void TheAIBuildsBuysAndAttacksOnItsOwnAndALostCastleIsADefeat()
+    {
+        Player p = StartMap2();
+        WorldLevelObjManager levelObjs = p.Game.World.LevelObjs;
+        p.Wait(60f);
+        Assert.Contains(levelObjs.List(ESide.Chaos), b => b.LevelObj != ELevelObj.MainCamp && b.LevelObj != ELevelObj.BuildingPlace);
+        Assert.True(levelObjs.FindFirstLevelObj(ELevelObj.MainCamp).Soul.AllWarriorsWaiting.List.Count > 4);
+
+        // Night falls: the AI's warriors march on the castle until it falls.
+        p.Wait(170f);
+        Assert.NotEmpty(p.Game.World.Warriors.List(ESide.Chaos));
+        for (int i = 0; i < 12 && p.SceneName != "EndGameOrder"; i++)
+            p.Wait(10f);
+        Assert.Equal("EndGameOrder", p.SceneName);
+        Assert.Equal(ELastGame.Defeat, Shared(p).LastGame);
+        Assert.Contains("text \"Defeat\"", p.ScreenText());
+    }
 }
