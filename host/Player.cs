@@ -380,14 +380,15 @@ public class Player
                     Frame();
                     break;
                 case "drag":
+                    float x2 = F(3), y2 = F(4); // read first: a bad command must not leave the pointer down
                     Pointer(F(1), F(2), true);
                     Wait(2 * Step);
                     for (int i = 1; i <= 10; i++)
                     {
-                        Pointer(F(1) + (F(3) - F(1)) * i / 10, F(2) + (F(4) - F(2)) * i / 10, true);
+                        Pointer(F(1) + (x2 - F(1)) * i / 10, F(2) + (y2 - F(2)) * i / 10, true);
                         Frame();
                     }
-                    Pointer(F(3), F(4), false);
+                    Pointer(x2, y2, false);
                     Frame();
                     break;
                 case "key":

@@ -43,9 +43,15 @@ public class BattleTests
         return (xy[0] + size[0] / 2) + " " + (xy[1] + size[1] / 2);
     }
 
-    /// <summary>Drags the item from the marketplace onto the place and lets the market settle.</summary>
+    /// <summary>Drags the item from the marketplace onto the place and lets the market settle;
+    /// an item out of view is first brought in by dragging the market sideways.</summary>
     private static void Buy(Player p, string item, string onto)
     {
+        for (int i = 0; i < 6 && At(p, "sprite " + item) == null; i++)
+        {
+            p.Do(i < 3 ? "drag 700 470 400 470" : "drag 100 470 400 470");
+            p.Wait(1f);
+        }
         p.Do("drag " + At(p, "sprite " + item) + " " + onto);
         p.Wait(1f);
     }
@@ -205,5 +211,42 @@ public class BattleTests
         Assert.Equal("EndGameOrder", p.SceneName);
         Assert.Equal(ELastGame.Defeat, Shared(p).LastGame);
         Assert.Contains("text \"Defeat\"", p.ScreenText());
+    }
+
+    [Fact]
+    public void DestroyingTheMainCampWinsAndContinueLeadsThroughTheStoryToTheNextMap()
+    {
+        Player p = StartMap2();
+        for (int i = 0; i < 3; i++)
+            Buy(p, "Building_Cottage", At(p, "building BuildingPlace Order"));
+        Buy(p, "Warrior_Mercenary", At(p, "building Castle"));
+        p.Wait(50f);
+        p.Do("tap " + At(p, "sprite AttackBtn"));
+        for (int i = 0; i < 20 && p.SceneName == "StoryOrderMap2"; i++)
+        {
+            foreach (string warrior in new[] { "Warrior_Paladin", "Warrior_Knight", "Warrior_Paladin", "Warrior_Knight" })
+                if (p.SceneName == "StoryOrderMap2")
+                    Buy(p, warrior, "400 211");
+            p.Wait(12f);
+        }
+        Assert.Equal("EndGameOrder", p.SceneName);
+        Assert.Equal(ELastGame.Victory, Shared(p).LastGame);
+        Assert.Contains("text \"Victory\"", p.ScreenText());
+        Assert.Equal(new[] { 1, 2 }, Shared(p).OrderCompletedMaps);
+
+        p.Wait(3f);
+        p.Do("tap " + At(p, "sprite m_texBtnContinue"));
+        p.Wait(2f);
+        Assert.Equal("Story", p.StageName);
+        p.Wait(2f);
+        p.Do("tap " + At(p, "sprite m_texBtnSkip"));
+        var stages = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 30 && p.SceneName == "EndGameOrder"; i++)
+        {
+            p.Wait(0.2f);
+            stages.Add(p.StageName);
+        }
+        Assert.Contains("LoadingHelp", stages);
+        Assert.Equal("StoryOrderMap3", p.SceneName);
     }
 }

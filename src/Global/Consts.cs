@@ -101,9 +101,10 @@ namespace Global
                 public static class Effect
                 {
                     public const float Armour = 0.5f;
-                    public const float Repair = 20f;
-                    public const float PatchUpNormal = 15f;
-                    public const float PatchUpMainCamp = 30f;
+                    // Repair and patch-up heal this share of the building's full health per second.
+                    public const float Repair = 0.02f;
+                    public const float PatchUpNormal = 0.01f;
+                    public const float PatchUpMainCamp = 0.01f;
                     public const float ExplosivesDamageMult = 1.5f;
                     public const float ExplosivesRadiusMult = 1.3f;
                     public const float DoubleEffortConstructionSpeedMult = 2f;
