@@ -249,4 +249,74 @@ public class BattleTests
         Assert.Contains("LoadingHelp", stages);
         Assert.Equal("StoryOrderMap3", p.SceneName);
     }
+
+    [Fact]
+    public void WinningTheCombatTutorialIsRecordedSoTheCampaignButtonGoesOnToMap2()
+    {
+        var p = new Player();
+        p.LoadScene("MainMenuOrder");
+        GameObject.Find("NewSharedState").GetComponent<SharedState>().Side = ESide.Order;
+        p.Wait(3f);
+        p.Do("tap 570 90");
+        p.Wait(3f);
+        Assert.Equal("StoryOrderMap1", p.SceneName);
+        p.Do("tap " + At(p, "sprite m_texBtnPlay"));
+        p.Wait(1f);
+
+        LevelObjModel mainCamp = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.MainCamp);
+        mainCamp.Soul.TakeDamage(mainCamp.Position, 1e6f);
+        p.Wait(10f);
+        Assert.Equal("EndGameOrder", p.SceneName);
+        Assert.Equal(new[] { 1 }, Shared(p).OrderCompletedMaps);
+        Assert.True(Shared(p).FinishedCombatTutorial);
+        Assert.False(Shared(p).FinishedBasicTutorial);
+
+        p.Wait(3f);
+        p.Do("tap " + At(p, "sprite m_texBtnMainMenu"));
+        p.Wait(2f);
+        Assert.Equal("MainMenuOrder", p.SceneName);
+        p.Wait(3f);
+        p.Do("tap " + At(p, "sprite m_texBtnCampaign"));
+        p.Wait(2f);
+        p.Do("tap " + At(p, "sprite m_texBtnContinue"));
+        p.Wait(3f);
+        Assert.Equal("StoryOrderMap2", p.SceneName);
+        Assert.Equal(2, Shared(p).MapNumber);
+    }
+
+    [Fact]
+    public void SellingRefundsCostTimesLevelTimesHalfTimesHealthAtLeastOne()
+    {
+        Player p = StartMap2();
+        Battle battle = Battle(p);
+        Buy(p, "Building_Cottage", At(p, "building BuildingPlace Order"));
+        Buy(p, "Building_Cottage", At(p, "building BuildingPlace Order"));
+        LevelObjModel[] cottages = p.Game.World.LevelObjs.List(ELevelObj.Cottage).ToArray();
+        p.Wait(10f);
+
+        cottages[0].Soul.Level = 2;
+        cottages[0].HealthNow = cottages[0].HealthMax / 2;
+        float gold = Gold(p);
+        battle.SellBuilding(cottages[0]);
+        Assert.Equal(gold + 50, Gold(p));
+
+        cottages[1].HealthNow = 1;
+        battle.SellBuilding(cottages[1]);
+        Assert.Equal(gold + 51, Gold(p));
+    }
+
+    [Fact]
+    public void ASecondTapUntargetsAndOwnBuildingsAreNeverTargeted()
+    {
+        Player p = StartMap2();
+        Battle battle = Battle(p);
+        LevelObjModel mainCamp = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.MainCamp);
+        battle.ToggleTargeting(mainCamp);
+        Assert.Contains(mainCamp, battle.TargetingManager.m_targetedChaosModelsList);
+        battle.ToggleTargeting(mainCamp);
+        Assert.Empty(battle.TargetingManager.m_targetedChaosModelsList);
+
+        battle.ToggleTargeting(p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.Castle));
+        Assert.Empty(battle.TargetingManager.m_targetedOrderModelsList);
+    }
 }
