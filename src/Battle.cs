@@ -1768,7 +1768,7 @@ public class Battle: Gameplay
 		bool bIsAttacking = ShouldSpawnWarriors(Game.SharedState.Side);
 		if (Multiplayer)
 		{
-			NetworkManager.AddCommand(Game.SharedState.Side + (bIsAttacking ? "Attack" : "Defend"));
+			NetworkManager.AddCommand(Game.SharedState.Side + (bIsAttacking ? "Defend" : "Attack"));
 		}
 		else
 		{
