@@ -152,6 +152,12 @@ public class Player
         }
         if (IsBattle(scene) || scene.StartsWith("CampaignMap"))
             BuildBattleMap(scene.StartsWith("QuickDuel"));
+        if (scene.StartsWith("CampaignMap"))
+        {
+            // The shop shows enchantments on an Order castle, cottage and guard tower.
+            LevelObj("Cottage", ELevelObj.Cottage, ESide.Order, new Vector3(-30, 0, 20));
+            LevelObj("GuardTower", ELevelObj.GuardTower, ESide.Order, new Vector3(-30, 0, -20));
+        }
     }
 
     private static GameObject Add(GameObject go, params Type[] components)

@@ -250,11 +250,8 @@ public class ShopMarket : Marketplace
 		if (fCurrSign != fNewSign && fMagnetSign != fInSign)
 		{
 			fOutsideValue = 0f;
-			if (fMovePixels != 0)
-			{
-				// HorizontalMove takes unscaled units, so the pixel distances are divided by FixX.
-				HorizontalMove(-fMinDistanceToCenter / Stage.FixX);
-			}
+			// HorizontalMove takes unscaled units, so the pixel distances are divided by FixX.
+			HorizontalMove(-fMinDistanceToCenter / Stage.FixX);
 			return 0f;
 		}
 		else
@@ -299,6 +296,9 @@ public class ShopMarket : Marketplace
 			m_allItems.Add(marketplaceItem);
 		}
 		
+		// The slots fill the strip from 0 to 1, so an item leaving one end wraps by that length.
+		m_fOffsetSum = 1f;
+
 		// The initial offset equals the 61.25 snap range used in HorizontalMoveSnap.
 		HorizontalMove(61.25f);
 	}
