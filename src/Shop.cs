@@ -912,7 +912,8 @@ public class Shop : Gameplay
     
     /// <summary>
     /// Diamond purchases go through a confirmation box before BuyWithDiamondsAction runs. Crown
-    /// purchases skip this step. Cancel and confirm handlers are added each time the box is shown.
+    /// purchases skip this step. Cancel and confirm handlers are added each time the box is shown;
+    /// the confirm handler is taken off when the box is answered.
     /// </summary>
     protected void ConfirmPurchaseAction (System.Object sender, System.EventArgs e)
     {
@@ -941,6 +942,7 @@ public class Shop : Gameplay
     /// </summary>
     protected void BuyWithDiamondsAction (System.Object sender, System.EventArgs e)
     {
+        m_messageBox.BtnConfirm.OnClickEvent -= BuyWithDiamondsAction;
         if (m_bSelectedItemLocked)
         {
             m_nItemPrice = m_upgrades[ m_nSelectedItemNum ].UnlockPriceDiamonds;
@@ -1005,6 +1007,7 @@ public class Shop : Gameplay
     
     protected void HideMessageBoxAction (System.Object sender, System.EventArgs e)
     {
+        m_messageBox.BtnConfirm.OnClickEvent -= BuyWithDiamondsAction;
         m_messageBox.Hide();
         ShowBuyButtonsAndPrice();
         // Closing the box restores the buy controls hidden when it opened and clears the button
