@@ -1318,7 +1318,7 @@ namespace Global
                 public const float ItemRespawnTime = 0.5f;
                 public const float ItemPicConsumedScale = 0.5f;
                 public const float ItemPriceTagConsumedScale = 0.5f;
-                public const float ItemSensitiveAreaMult = 48f;
+                public const float ItemSensitiveAreaMult = 1f;
 
                 public static class Contraction
                 {
