@@ -42,7 +42,7 @@ public class Player
     private static readonly (string part, int w, int h)[] ms_textureSizes =
     {
         ("PureWhite", 8, 8), ("Font", 256, 256), ("Frame", 128, 128), ("Background", 800, 480),
-        ("Page", 800, 480), ("TextBox", 320, 128), ("Narrator", 128, 128), ("Btn", 128, 64),
+        ("Page", 800, 480), ("CampaignPanel", 400, 360), ("TextBox", 320, 128), ("Narrator", 128, 128), ("Btn", 128, 64),
     };
 
     private static readonly Type[] ms_placeholderTypes =

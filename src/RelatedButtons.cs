@@ -472,6 +472,10 @@ public class RelatedButtons
                             btn.TransitionState = Button.ETransitionState.Done;
                         }
                         break;
+                    // A button finalized from outside (the buy-premium page's X and PayPal when
+                    // the page is closed) stays done until the group is reset.
+                    case Button.ETransitionState.Done:
+                        break;
                     case Button.ETransitionState.Fading:
                     case Button.ETransitionState.GoingDown:
 
