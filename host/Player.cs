@@ -51,7 +51,7 @@ public class Player
     private static readonly (string part, int w, int h)[] ms_textureSizes =
     {
         ("PureWhite", 8, 8), ("Font", 256, 256), ("Frame", 128, 128), ("Background", 800, 480),
-        ("Page", 800, 480), ("TextBox", 320, 128), ("Narrator", 128, 128), ("Btn", 128, 64),
+        ("Page", 800, 480), ("CampaignPanel", 400, 360), ("TextBox", 320, 128), ("Narrator", 128, 128), ("Btn", 128, 64),
     };
 
     private static readonly Type[] ms_placeholderTypes =
@@ -161,6 +161,12 @@ public class Player
         }
         if (IsBattle(scene) || scene.StartsWith("CampaignMap"))
             BuildBattleMap(scene.StartsWith("QuickDuel"));
+        if (scene.StartsWith("CampaignMap"))
+        {
+            // The shop shows enchantments on an Order castle, cottage and guard tower.
+            LevelObj("Cottage", ELevelObj.Cottage, ESide.Order, new Vector3(-30, 0, 20));
+            LevelObj("GuardTower", ELevelObj.GuardTower, ESide.Order, new Vector3(-30, 0, -20));
+        }
     }
 
     private static GameObject Add(GameObject go, params Type[] components)
