@@ -10,18 +10,14 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public float time;
         public bool isPlaying { get; private set; }
-        /// <summary>The clip last played once over the music (PlayOneShot).</summary>
-        public AudioClip LastOneShot { get; private set; }
 
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; time = 0; }
         public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { LastOneShot = clip; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { LastOneShot = clip; }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             string host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST");
             if (string.IsNullOrEmpty(host))
             {
@@ -45,7 +44,6 @@ namespace UnityEngine
             return await response.Content.ReadAsStringAsync();
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return m_task.IsCompleted; } }
         public string error { get { return m_task.IsFaulted ? m_task.Exception.InnerException.Message : null; } }
         public string text { get { return m_task.IsCompletedSuccessfully ? m_task.Result : string.Empty; } }

@@ -83,7 +83,6 @@ namespace UnityEngine
         private bool m_bActive = true;
 
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
         /// <summary>Kept when the next level loads (DontDestroyOnLoad).</summary>
@@ -176,7 +175,7 @@ namespace UnityEngine
 
         private GameObject CloneTree(Dictionary<Object, Object> map, Transform parent)
         {
-            var copy = new GameObject(name) { tag = tag, layer = layer, m_bActive = m_bActive };
+            var copy = new GameObject(name) { tag = tag, m_bActive = m_bActive };
             map[this] = copy;
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localRotation = transform.localRotation;
@@ -286,8 +285,6 @@ namespace UnityEngine
             if (value != null) value.Children.Add(this);
         }
 
-        public int childCount { get { return Children.Count; } }
-        public Transform GetChild(int i) { return Children[i]; }
 
         public Vector3 position
         {
@@ -302,7 +299,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
@@ -316,19 +312,9 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(s.x != 0 ? local.x / s.x : 0, s.y != 0 ? local.y / s.y : 0, s.z != 0 ? local.z / s.z : 0);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
         public void LookAt(Vector3 target, Vector3 up) { rotation = Quaternion.LookRotation(target - position, up); }
         public void LookAt(Transform target) { LookAt(target.position); }
-        public void Translate(Vector3 d) { position += rotation * d; }
-        public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
-
-        public Transform Find(string name)
-        {
-            foreach (Transform child in Children)
-                if (child.name == name) return child;
-            return null;
-        }
     }
 }

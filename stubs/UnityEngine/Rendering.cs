@@ -25,10 +25,7 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.format = format;
         }
-
-        public TextureFormat format { get; private set; }
 
         /// <summary>An opaque white picture named after what it stands for (the engine's stand-in for art).</summary>
         public static Texture2D Placeholder(string name, int width = 64, int height = 64)
@@ -49,13 +46,6 @@ namespace UnityEngine
         {
             if (colors.Length != width * height) throw new ArgumentException("SetPixels32: wrong number of pixels");
             m_pixels = (Color32[])colors.Clone();
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (m_pixels == null) return Color.clear;
-            x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1);
-            return m_pixels[y * width + x];
         }
 
         public void Apply() { }
@@ -190,8 +180,6 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public int cullingMask = -1;
-        public float depth;
-        public Color backgroundColor;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Matrix4x4 projectionMatrix
         {
@@ -240,9 +228,7 @@ namespace UnityEngine
         }
 
         private Particle[] m_particles = new Particle[0];
-        public int particleCount { get { return m_particles.Length; } }
         public void SetParticles(Particle[] particles, int size) { m_particles = new Particle[size]; Array.Copy(particles, m_particles, size); }
-        public void Emit(int count) { }
         public void Play() { }
         public void Stop() { }
         public void Clear() { m_particles = new Particle[0]; }
@@ -273,7 +259,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { return Playing != null; } }
-        public bool IsPlaying(string name) { return Playing == name; }
         public bool Play() { return Playing != null; }
         public bool Play(string name) { Playing = name; this[name].time = 0; return true; }
         public void CrossFade(string name) { Playing = name; }
