@@ -1835,8 +1835,8 @@ public class ItemDataManager {
 	// Warrior Level
 
 	public static int GetWarriorEffectiveLevel(int nLevel) {
-		// Only a level equal to LevelCap is raised by one; with a cap of 5, levels 1 to 4 stay as
-		// they are and level 5 counts as 6.
+		// Only a level equal to LevelCap is raised by one; with a cap of 4, levels 1 to 3 stay as
+		// they are and level 4 counts as 5.
 		int nResult = (nLevel == Global.Consts.Battle.Warriors.LevelCap) ?
 						nLevel + 1 : nLevel;
 		return nResult;

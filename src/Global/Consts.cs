@@ -563,7 +563,8 @@ namespace Global
             public static class Warriors
             {
                 public const int MaxCountPerSide = 60;
-                public const int LevelCap = 5;
+                // Warriors have textures for levels 1 to 4.
+                public const int LevelCap = 4;
                 public const int MaxWarriorsAttackOneWarrior = 3;
                 public const float SpawnDelay = 0.5f;
                 public const float HealOnSpawn = 0.2f;
