@@ -285,8 +285,14 @@ public class Player
         string[] parts = name.Split("_Level");
         string kindName = parts[0].Replace("BuildingPlace" + side, "BuildingPlace");
         if (Enum.TryParse(kindName, out ELevelObj kind))
-            return LevelObj(name, kind, side == "Chaos" ? ESide.Chaos : ESide.Order, Vector3.zero,
-                            parts.Length > 1 ? int.Parse(parts[1]) : 1, "Untagged");
+        {
+            GameObject levelObj = LevelObj(name, kind, side == "Chaos" ? ESide.Chaos : ESide.Order, Vector3.zero,
+                                           parts.Length > 1 ? int.Parse(parts[1]) : 1, "Untagged");
+            // A sold or destroyed building leaves its side's building place behind.
+            if (kind != ELevelObj.BuildingPlace && kind != ELevelObj.Castle && kind != ELevelObj.MainCamp)
+                levelObj.GetComponent<LevelObjData>().m_prfbReplaceOnDestruction = Prefab("BuildingPlace" + side, side);
+            return levelObj;
+        }
         var go = new GameObject(name);
         if (Enum.TryParse(name, out EWarrior _))
         {

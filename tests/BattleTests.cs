@@ -134,7 +134,8 @@ public class BattleTests
     {
         Player p = StartMap2();
         Battle battle = Battle(p);
-        Buy(p, "Building_Cottage", At(p, "building BuildingPlace Order"));
+        string place = At(p, "building BuildingPlace Order");
+        Buy(p, "Building_Cottage", place);
         p.Wait(10f);
         p.Do("tap " + At(p, "building Cottage"));
         p.Wait(1f);
@@ -143,6 +144,8 @@ public class BattleTests
         Assert.Contains("text \"+50\"", p.ScreenText());
         p.Wait(3f);
         Assert.DoesNotContain("building Cottage", p.ScreenText());
+        // The sold cottage leaves its building place where it stood.
+        Assert.Contains("building BuildingPlace Order level 1 health 0  at " + place.Replace(' ', ','), p.ScreenText());
 
         // Noon: the attack button sends the warriors out; a tap on the enemy's main camp, brought
         // into view by dragging the ground, makes them run at it.
