@@ -60,13 +60,15 @@ public class Balistics
 
 		m_vHorizontalVector = new Vector3( vTargetPos.x, vTargetPos.y, 0 ) - new Vector3( m_vLaunchPos.x, m_vLaunchPos.y, 0 );
 		float fHorizontalDistance = m_vHorizontalVector.magnitude;
-		// Launch and target at the same x,y, or a zero speed, give a fly time of zero or infinity,
-		// and the vertical speed and phase below become NaN or infinite.
+		// A zero speed gives a fly time of infinity, and the vertical speed and phase below become
+		// NaN or infinite. Launch and target at the same x,y give a fly time of zero.
 		m_fProjectileFlyTime = fHorizontalDistance / m_fHorizontalSpeed;
 
 		// https://en.wikipedia.org/wiki/Projectile_motion#Angle_.CE.B8_required_to_hit_coordinate_.28x.2Cy.29
-		m_fVerticalSpeed = Global.Consts.Battle.Physics.GravityForProjectiles * m_fProjectileFlyTime * 0.5f
-						 - (m_vLaunchPos.z - vTargetPos.z) / m_fProjectileFlyTime;
+		m_fVerticalSpeed = m_fProjectileFlyTime > 0f
+						 ? Global.Consts.Battle.Physics.GravityForProjectiles * m_fProjectileFlyTime * 0.5f
+						   - (m_vLaunchPos.z - vTargetPos.z) / m_fProjectileFlyTime
+						 : 0f;
 
 		// The projectile lives on past impact for as long as its particle tail needs to travel its
 		// length at the same horizontal speed.
@@ -80,7 +82,7 @@ public class Balistics
 
 		// Phase is clamped at 1, so after impact the position stays at the target while Time keeps
 		// running toward TotalTime.
-		m_phase.Value = Mathf.Clamp01( (float) m_fTime / (float) m_fProjectileFlyTime );
+		m_phase.Value = m_fProjectileFlyTime > 0f ? Mathf.Clamp01( (float) m_fTime / (float) m_fProjectileFlyTime ) : 1f;
 		m_vPosition = GetPositionAtValue( m_phase.Value );
 
 		// Facing comes from the direction to a point slightly ahead; once at the target the last
