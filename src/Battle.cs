@@ -698,11 +698,11 @@ public class Battle: Gameplay
 
 		// Align buildings in order castle for units to use the right paths
 		LevelObjModel orderMainBuilding = world.LevelObjs.FindFirstLevelObj(ELevelObj.Castle);
-		// Every Order building except the castle is turned to face the castle. This relies on a
-		// castle existing, because its position is read without a check.
+		// Every Order building except the castle is turned to face the castle. Without a castle
+		// the buildings keep their rotation.
 		foreach (LevelObjModel building in world.LevelObjs.List(ESide.Order))
 		{
-			if (building.LevelObj != ELevelObj.Castle)
+			if (building.LevelObj != ELevelObj.Castle && orderMainBuilding != null)
 			{
 				building.Rotation = Global.Math.FindRotationAroundZ(building.Position, orderMainBuilding.Position);
 			}
