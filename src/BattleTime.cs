@@ -131,7 +131,8 @@ public class BattleTime
             }
 
             // Fire event
-            OnTimeOfDayChange(m_eCurrentDayTime);
+            if (OnTimeOfDayChange != null)
+                OnTimeOfDayChange(m_eCurrentDayTime);
         }
     }
     
