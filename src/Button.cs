@@ -250,7 +250,7 @@ public class Button
                 if (Mathf.Abs(nPosY - m_entity.CenterPos.y) <= fHalfHeight)
                 {
                     // Check alpha:
-                    // Make clicked position to be relative to lower-left corner of the texture   
+                    // Make clicked position to be relative to upper-left corner of the texture; its pixel rows run bottom-up
                     int nTexPosX = Mathf.FloorToInt((nPosX - (m_entity.CenterPos.x - fHalfWidth)) / m_entity.Scale / Stage.FixX);
                     int nTexPosY = Mathf.FloorToInt((nPosY - (m_entity.CenterPos.y - fHalfHeight)) / m_entity.Scale / Stage.FixY);
                     
@@ -289,7 +289,7 @@ public class Button
             m_pixels = sprite.Texture.GetPixels32();
         }
         
-        int nIndex = ((sprite.Texture.height - nTexPosY) * sprite.Texture.width + nTexPosX);
+        int nIndex = ((sprite.Texture.height - 1 - nTexPosY) * sprite.Texture.width + nTexPosX);
         
         // Out-of-range points count as opaque.
         if(nIndex >= m_pixels.Length || nIndex < 0)
