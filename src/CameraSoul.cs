@@ -64,6 +64,7 @@ public class CameraSoul : Soul
 		}
 		else
 		{
+			m_bBendMovement = false;
 			m_fMoveOverTime = fOverTime;
 			// The whole offset is fixed now, so later moves of the entity are not followed.
 			m_vMoveOverTime = MoveRequiredToLookAt( entity.Position );
@@ -110,6 +111,7 @@ public class CameraSoul : Soul
 		}
 		else
 		{
+			m_bBendMovement = false;
 			m_fMoveOverTime = fOverTime;
 			m_vMoveOverTime = MoveRequiredToLookAt( vPos );
 			m_movePhase.Value = 0.0f;
