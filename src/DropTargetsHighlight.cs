@@ -166,6 +166,10 @@ public class DropTargetsHighlight
             
             SmartCamera camera = m_battle.Game.World.ActiveCamera;
             MarketplaceItem selectedMarketplaceItem = m_marketplace.GetSelectedItem();
+            if ( selectedMarketplaceItem == null )
+            {
+                return;
+            }
 
             if ( selectedMarketplaceItem != null && camera != null )
             {
@@ -205,7 +209,7 @@ public class DropTargetsHighlight
             bool bValidDropTargetFound = false;
             bool bTooFarFromMainBuilding = false;
 
-            // This relies on the earlier null check passing. When the camera is null but an item
+            // The selected item is known to be non-null here. When the camera is null but an item
             // is selected, the switch still runs using the zero ground position.
             switch ( selectedMarketplaceItem.ItemType )
             {
