@@ -137,8 +137,12 @@ public class GameTime
             }
 
             // Raised once per finished part of day, after the day count has rolled over, so
-            // listeners already see the new day. With no subscriber this call throws.
-            OnTimeOfDayChange(m_eCurrentDayTime);
+            // listeners already see the new day. With no subscriber nothing is raised.
+            TimeOfDayHandler handler = OnTimeOfDayChange;
+            if (handler != null)
+            {
+                handler(m_eCurrentDayTime);
+            }
         }
     }
 }
