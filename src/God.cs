@@ -720,9 +720,12 @@ public class God
 		ELevelObj eMainBuilding = eWarriorSide == ESide.Order ? ELevelObj.Castle : ELevelObj.MainCamp;
 		LevelObjModel mainBuilding = m_game.World.LevelObjs.FindFirstLevelObj(eMainBuilding);
 		// With no healthy main building for the side, nothing spawns. The warrior already taken
-		// from the spawning list is neither spawned nor re-added.
+		// from the spawning list is put back into it.
 		if (mainBuilding == null || mainBuilding.HealthNow <= 0f || mainBuilding.Soul.LevelObjState != ELevelObjState.Normal)
+		{
+			building.Soul.AllWarriorsSpawning.Add(warriorInBuilding);
 			return;
+		}
 
 		// Try finding a model to attack
 		Model model = m_gameplay.FindRandomModelToAttack(
