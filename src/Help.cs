@@ -555,10 +555,12 @@ public class Help
 					}
 					else
 					{
-						// For help pages only the current page is destroyed here; the next-page
-						// sprite is left as it is.
+						// For help pages both the current page and the next-page sprite are
+						// destroyed here.
 						m_world.Sprites.Destroy(m_currentPage as Sprite2D);
 						m_currentPage = null;
+						m_world.Sprites.Destroy(m_nextPage as Sprite2D);
+						m_nextPage = null;
 					}
 				}
 			}
