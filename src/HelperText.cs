@@ -201,8 +201,9 @@ public class HelperText
 	{
 		if(m_textRows != null)
 		{
+			Vector2 vDelta = vPos - m_textRows[0].CenterPos;
 			foreach(Text textRow in m_textRows)
-				textRow.CenterPos = vPos;
+				textRow.CenterPos += vDelta;
 		}
 	}
 	

@@ -176,8 +176,9 @@ public class InfoText
 	
 	public void SetPos(Vector2 vPos)
 	{
+		Vector2 vDelta = vPos - m_textRows[0].CenterPos;
 		foreach(Text textRow in m_textRows)
-			textRow.CenterPos = vPos;
+			textRow.CenterPos += vDelta;
 	}
 	
 	public static int GetRowCount(string text, AngelFont font, float fMaxWidth)
