@@ -15,6 +15,7 @@ public class LettersManager
     protected float         m_fSpawnTime;
     protected int           m_nSpawnLetter;
     protected Vector2	    m_vSpawnPos;
+    protected float         m_fLeftMarginX;
     protected float         m_fWindowWidth;
     protected int           m_nRow;
     protected bool          m_bChaos;
@@ -80,6 +81,7 @@ public class LettersManager
         m_nRow                  = 1;
 
         m_vSpawnPos             = vTopLeftPixel;
+        m_fLeftMarginX          = vTopLeftPixel.x;
         m_fWindowWidth          = fWindowWidth;
 
         // Letters that were already fading are destroyed. The current letters start fading and
@@ -176,9 +178,8 @@ public class LettersManager
     {
         float fBetweenLinePixels = m_bChaos ? Global.Consts.Story.TextWindow.NextLineOffsetY.Chaos * Stage.FixY :
                                               Global.Consts.Story.TextWindow.NextLineOffsetY.Order * Stage.FixY;
-        // The x value is kept unchanged, so wrapped lines continue from the current x rather than
-        // from the left margin.
-        m_vSpawnPos     = new Vector2(m_vSpawnPos.x, m_vSpawnPos.y + fBetweenLinePixels);
+        // The x value returns to the left margin, so wrapped lines start at the window's left edge.
+        m_vSpawnPos     = new Vector2(m_fLeftMarginX, m_vSpawnPos.y + fBetweenLinePixels);
         m_nRow++;
 
         if (m_nRow > Global.Consts.Story.TextWindow.RowsMax.Default)
@@ -235,10 +236,10 @@ public class LettersManager
                 m_font.GetTextSize(out fWidth, out fHeight, strWord);
 
                 // If the word doesn't fit in this row, start a new line
-                float fMaxWidth = m_vSpawnPos.x + m_fWindowWidth;
-                // fMaxWidth is based on the current x, so this reduces to fWidth >=
-                // m_fWindowWidth. It only wraps words wider than the whole window.
-                if (m_vSpawnPos.x + fWidth >= fMaxWidth)
+                float fMaxWidth = m_fLeftMarginX + m_fWindowWidth;
+                // fMaxWidth is based on the left margin, so a word wraps when it would run past
+                // the window's right edge.
+                if (m_vSpawnPos.x + fWidth > fMaxWidth)
                 {
                     if (!NewLine())
                         break;
