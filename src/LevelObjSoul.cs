@@ -466,9 +466,9 @@ public class LevelObjSoul : ModelSoul
 		
 		this.DisableSellButton();
 		
-		// Armour scaling is applied here only when there is no enchantment at all, so any active
-		// enchantment, Armour included, removes this multiplier.
-		if (m_eEnchantment == EEnchantment.Unknown) 
+		// Armour scaling is applied here only when the Armour enchantment is active, so no other
+		// enchantment, nor its absence, applies this multiplier.
+		if (m_eEnchantment == EEnchantment.Armour) 
 		{
 			fDamage = fDamage * this.Game.SharedState.ItemManager.GetEnchantmentEffect(EEnchantment.Armour, Global.Consts.Battle.Enchantments.Effect.Armour);
 		}

@@ -114,6 +114,15 @@ public class BattleTests
     {
         Player p = StartMap2();
         LevelObjModel castle = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.Castle);
+        // A hit counts in full on a building without Armour and at half with it.
+        float health = castle.HealthNow;
+        castle.Soul.TakeDamage(castle.Position, 100f);
+        Assert.Equal(health - 100f, castle.HealthNow);
+        castle.Soul.ApplyEnchantment(EEnchantment.Armour);
+        castle.Soul.TakeDamage(castle.Position, 100f);
+        Assert.Equal(health - 150f, castle.HealthNow);
+        castle.Soul.RemoveEnchantment();
+
         Buy(p, "Enchantment_Explosives", At(p, "building Castle"));
         Assert.Equal(EEnchantment.Explosives, castle.Soul.Enchantment);
         Assert.Equal(150, Shared(p).ResourcesSpent);
