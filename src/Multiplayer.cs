@@ -124,6 +124,7 @@ public class Multiplayer : Stage
         m_btnDefinitely.State(Button.EStableState.Initial).Alpha = 0.0f;
 
         m_btnDefinitely.DelayBeforeAppearing = 0.2f;
+        m_btnDefinitely.ManualActionEvent += delegate { GoToFacebookLinkStage(); };
 
 
         //
@@ -145,6 +146,7 @@ public class Multiplayer : Stage
         m_btnMaybe.State(Button.EStableState.Initial).Alpha = 0.0f;
 
         m_btnMaybe.DelayBeforeAppearing = 0.25f;
+        m_btnMaybe.ManualActionEvent += delegate { GoToFacebookLinkStage(); };
 
         //
         // Nah button
@@ -159,6 +161,7 @@ public class Multiplayer : Stage
         m_btnNah = ButtonFactory.CreateMainMenuButton(btnNah);
         m_btnNah.State(Button.EStableState.Initial).Scale = 0.0625f;
         m_btnNah.State(Button.EStableState.Initial).Alpha = 0.0f;
+        m_btnNah.ManualActionEvent += delegate { GoToFacebookLinkStage(); };
 
         // On the Chaos side the last button appears much later than the other two.
         if (Game.SharedState.Side == ESide.Chaos)
@@ -177,8 +180,7 @@ public class Multiplayer : Stage
         btnBack.Depth = (int)EDepth.D14_Top;
 
         m_btnBack = ButtonFactory.CreateMainMenuButton(btnBack);
-        // Only Back has an action attached. Selecting any of the three answer buttons fades out
-        // and calls RaiseManualActionEvent with no handler added here.
+        // Back returns to the main menu; the three answer buttons open the Facebook stage.
         m_btnBack.ManualActionEvent += new System.EventHandler(BackButtonAction);
         m_btnBack.State(Button.EStableState.Initial).PositionX -= 240 * FixX;
         m_btnBack.DelayBeforeAppearing = 0.5f;
@@ -242,7 +244,7 @@ public class Multiplayer : Stage
     }
 
     /// <summary>
-    /// Opens the side's Facebook stage. Nothing shown here calls it.
+    /// Opens the side's Facebook stage. Called by the three answer buttons.
     /// </summary>
     protected void GoToFacebookLinkStage()
     {
