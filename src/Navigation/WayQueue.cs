@@ -34,8 +34,11 @@ namespace Navigation
                 Debug.LogError( "Waypoint Queue cannot enqueue items when it has been finalised.");
                 return;
             }
-            if( m_NextPosition >= k_MaxPossibleSize)
-                Debug.LogError( "Waypoint Queue has exceeded the preallocation size of " + k_MaxPossibleSize.ToString() + ".");
+            if( m_NextPosition >= m_WayQueue.Length)
+            {
+                Debug.LogError( "Waypoint Queue has exceeded the preallocation size of " + m_WayQueue.Length.ToString() + ".");
+                return;
+            }
 
             m_WayQueue[m_NextPosition] = wp;
 
@@ -61,7 +64,11 @@ namespace Navigation
         public Waypoint Dequeue()
         {
             if( m_NextPosition <= 0)
+            {
                 Debug.LogError( "Waypoint Queue cannot dequeue with no remaining items");
+                return null;
+            }
+            m_NextPosition--;
             return m_WayQueue[m_NextPosition];
         }
 		
