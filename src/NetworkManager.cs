@@ -237,7 +237,11 @@ public class NetworkManager
 				LevelObjModel lvlObjModel2 = m_game.World.LevelObjs.FindAnyNearestLevelObjToPos(vPosition, ESide.Neutral);
 				LevelObjModel lvlObjToTarget = lvlObjModel;
 				// search nearest between side and neutral
-				if (lvlObjModel2 != null)
+				if (lvlObjModel == null)
+				{
+					lvlObjToTarget = lvlObjModel2;
+				}
+				else if (lvlObjModel2 != null)
 				{
 					float fDist1 = (lvlObjModel.Position - vPosition).sqrMagnitude;
 					float fDist2 = (lvlObjModel2.Position - vPosition).sqrMagnitude;
@@ -364,7 +368,11 @@ public class NetworkManager
 	{
 		m_fTimeSinceRequestSent += fDeltaTime;
 
-		if (m_www.isDone)
+		if (m_www.isDone && !string.IsNullOrEmpty(m_www.error))
+		{
+			ResendRequest();
+		}
+		else if (m_www.isDone)
 		{
 			int nPing = Mathf.CeilToInt(m_fTimeSinceRequestSent*1000);
 			ParseMessage(m_www.text);

@@ -45,10 +45,9 @@ public class MultiplayerTests
         string dir = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(dir, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll")))
             dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-        var server = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(dir, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true });
+        Process server = null;
         try
         {
-            server.StandardOutput.ReadLine();   // listening
             m_strServer = "http://127.0.0.1:" + port + "/eq_player.php";
             Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1:" + port);
 
@@ -62,6 +61,9 @@ public class MultiplayerTests
             state.NextStageName = "GameplayOrder";
             player.LoadScene("StoryOrderMap2");
             player.Wait(1f);
+            // The server comes up late: the posts that failed until then are sent again.
+            server = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(dir, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true });
+            server.StandardOutput.ReadLine();   // listening
             var battle = (Battle)player.Game.StageManager.StageCurrent;
             NetworkManager network = battle.NetworkManager;
             Assert.Equal(0, network.CurrentFrame);      // alone, it waits
@@ -103,8 +105,8 @@ public class MultiplayerTests
         finally
         {
             Environment.SetEnvironmentVariable("GAME_SERVER_HOST", null);
-            server.Kill();
-            server.WaitForExit();
+            server?.Kill();
+            server?.WaitForExit();
         }
     }
 }
