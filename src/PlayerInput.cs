@@ -523,9 +523,8 @@ public class PlayerInput
                                                         switch (marketplaceItem.Item)
                                                         {
                                                             case EMarketplaceItem.Upgrade_Armour:
-                                                                // Empty Chaos build places take no upgrade; Order
-                                                                // places are not excluded here.
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                // Empty build places of either side take no upgrade.
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.Armour);
                                                                     lo_soul.ShowGUI();
@@ -533,7 +532,7 @@ public class PlayerInput
                                                                 }
                                                                 break;
                                                             case EMarketplaceItem.Upgrade_AutoRepair:
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.AutoRepair);
                                                                     lo_soul.ShowGUI();
@@ -552,7 +551,7 @@ public class PlayerInput
                                                                 }
                                                                 break;
                                                             case EMarketplaceItem.Upgrade_DoubleEffort:
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.DoubleEffort);
                                                                     lo_soul.ShowGUI();
@@ -560,7 +559,7 @@ public class PlayerInput
                                                                 }
                                                                 break;
                                                             case EMarketplaceItem.Upgrade_PatchUp:
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.PatchUp);
                                                                     lo_soul.ShowGUI();
@@ -568,7 +567,7 @@ public class PlayerInput
                                                                 }
                                                                 break;
                                                             case EMarketplaceItem.Upgrade_Fear:
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.Fear);
                                                                     lo_soul.ShowGUI();
@@ -576,7 +575,7 @@ public class PlayerInput
                                                                 }
                                                                 break;
                                                             case EMarketplaceItem.Upgrade_Overwork:
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.Overwork);
                                                                     lo_soul.ShowGUI();
@@ -584,7 +583,7 @@ public class PlayerInput
                                                                 }
                                                                 break;
                                                             case EMarketplaceItem.Upgrade_Spikes:
-                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos)
+                                                                if (lo != ELevelObj.Unknown && lo != ELevelObj.None && lo != ELevelObj.BuildingPlaceChaos && lo != ELevelObj.BuildingPlaceOrder)
                                                                 {
                                                                     lo_soul.ApplyUpgrade(EUpgrade.Spikes);
                                                                     lo_soul.ShowGUI();
@@ -678,7 +677,7 @@ public class PlayerInput
         float fSmartThreshold = (m_fMarketplaceAutoScrollSpeed * 0.99f) / (1+(Mathf.Abs(m_fMarketplaceAutoScrollSpeed) / 20000f));
         // While the speed is above the cap, it is held at the cap until the damped value drops
         // below it, instead of falling under the cap at once.
-        if (fAbsSpeed >= fMaxThreshold && Mathf.Abs(fSmartThreshold) < fMaxThreshold)
+        if (fAbsSpeed > fMaxThreshold && Mathf.Abs(fSmartThreshold) < fMaxThreshold)
             m_fMarketplaceAutoScrollSpeed = fMaxThreshold* Mathf.Sign(fSmartThreshold);
         else
             m_fMarketplaceAutoScrollSpeed= fSmartThreshold;
