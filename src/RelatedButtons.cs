@@ -354,6 +354,9 @@ public class RelatedButtons
                         // The event has to be raised here so that the button does not disintegrate before the event
                         // appears, but the button may also manually deposit a final event before it disintegrates
                         RaiseOnClickEvent(btnToProcess);
+
+                        if(!m_allButtonsList.Contains(btnToProcess) )
+                        { btnToProcess = null; }
                     }
                     break;
                 case Button.ETransitionState.Finalizing:
