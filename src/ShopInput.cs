@@ -471,6 +471,10 @@ public class ShopInput
 
                 Vector3 vMarketItemPos = Vector3.zero;
                 MarketplaceItem selectedItem = m_marketplace.GetSelectedItem();
+                if (selectedItem != null)
+                {
+                    m_marketplace.ReleaseGrabbedItem();
+                }
 
                 m_eStylusDownReason = EStylusDownReason.None;
 
