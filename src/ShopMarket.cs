@@ -17,9 +17,7 @@ public class ShopMarket : Marketplace
 	public EMarketplaceItem CenterItem
 	{
 		get { return m_centerItem; }
-		// The setter assigns the property's own getter value, so m_centerItem keeps its current
-		// value whatever is written.
-		set { m_centerItem = CenterItem; }
+		set { m_centerItem = value; }
 	}
 
 	//----------------------------------------------------
