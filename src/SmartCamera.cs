@@ -169,11 +169,19 @@ public class SmartCamera : Entity3D
 
   public Matrix4x4 GetWorldToClip(float fAspectRatio)
   {
-    Quaternion rotation = Quaternion.LookRotation(m_vLookAt - Position, m_vUp);
-    Matrix4x4 transform = Matrix4x4.TRS(Position, rotation, Vector3.one);
+    Vector3 vPos = new Vector3(Position.x, Position.z, Position.y);
+    Vector3 vLookAt = new Vector3(m_vLookAt.x, m_vLookAt.z, m_vLookAt.y);
+    Vector3 vUp = new Vector3(m_vUp.x, m_vUp.z, m_vUp.y);
+    Quaternion rotation = Quaternion.LookRotation(vLookAt - vPos, vUp);
+    Matrix4x4 transform = Matrix4x4.TRS(vPos, rotation, Vector3.one);
+
+    // World z is height, so y and z are swapped before the view transform.
+    Matrix4x4 swap = Matrix4x4.identity;
+    swap[1, 1] = 0; swap[1, 2] = 1; swap[2, 1] = 1; swap[2, 2] = 0;
+    Matrix4x4 view = Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.inverse * swap;
 
     Matrix4x4 projection = Camera.main.projectionMatrix;
-    Matrix4x4 m = transform * projection;
+    Matrix4x4 m = projection * view;
 
     return m;
   }

@@ -177,6 +177,37 @@ namespace UnityEngine
             return m;
         }
 
+        public static Matrix4x4 Scale(Vector3 s)
+        {
+            var m = identity;
+            m[0, 0] = s.x; m[1, 1] = s.y; m[2, 2] = s.z;
+            return m;
+        }
+
+        /// <summary>Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.</summary>
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                var a = new float[4, 8];
+                for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1; }
+                for (int c = 0; c < 4; c++)
+                {
+                    int p = c;
+                    for (int r = c + 1; r < 4; r++) if (Mathf.Abs(a[r, c]) > Mathf.Abs(a[p, c])) p = r;
+                    if (a[p, c] == 0) return new Matrix4x4();
+                    for (int j = 0; j < 8; j++) { float t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
+                    float d = a[c, c];
+                    for (int j = 0; j < 8; j++) a[c, j] /= d;
+                    for (int r = 0; r < 4; r++)
+                        if (r != c) { float f = a[r, c]; for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j]; }
+                }
+                var m = new Matrix4x4();
+                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = a[i, j + 4];
+                return m;
+            }
+        }
+
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
             float f = 1f / Mathf.Tan(fov * Mathf.Deg2Rad / 2);
