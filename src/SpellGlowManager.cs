@@ -78,6 +78,11 @@ public class SpellGlowManager
 
   public void RemoveGlow(WarriorModel warrior)
   {
+    if (NotReady())
+    {
+      return;
+    }
+
     // Throws if the warrior has no glow; each call must pair with an earlier AddGlow.
     SpellGlowData spellGlowData = m_allSpellGlowsDictionary[warrior];
 
