@@ -227,8 +227,14 @@ public class StoryManager
 			// Each row pushes the box down by 15 scaled units, e.g. 3 rows add 45 * FixNoStretch.
 			m_vTextBoxPos	+= vExtraRow;
 			
-			// With empty text no box sprite is created, so m_spriteTextBox stays null on a first
-			// call and the scale lines below depend on an earlier non-empty call.
+			// The box sprite is created even for empty text and stays hidden until a non-empty
+			// call sets it up, so the scale lines below always have a sprite.
+			if ( m_spriteTextBox == null )
+			{
+				m_spriteTextBox = m_world.Sprites.Create();
+				m_spriteTextBox.Alpha = 0;
+			}
+			
 			if (m_text != string.Empty)
 			{			
 				if ( m_spriteTextBox == null )
