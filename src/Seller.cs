@@ -34,15 +34,15 @@ public class Seller
 
     protected void ConsiderSellingSomeBuilding()
     {
-        float fEmptyPlaceCount = 0.0f;
-        m_battle.GetLevelObjTotalCount(ELevelObj.BuildingPlace, m_eSide, ref fEmptyPlaceCount);
-        // Selling is only considered when exactly one empty plot is left, not at zero or more.
-        if (fEmptyPlaceCount == 1)
+        float fUsedBuildingSlots = 0.0f;
+        m_battle.GetLevelObjTotalCount(ELevelObj.BuildingPlace, m_eSide, ref fUsedBuildingSlots);
+        // Selling is only considered when every building slot is used, so no empty plot is left.
+        if (fUsedBuildingSlots == 1)
         {
             float fImportance = 0.0f;
             List<BuildingForDemolition> allPossibleToDemolish = new List<BuildingForDemolition>();
-            WorldLevelObjManager screen = m_battle.Game.World.LevelObjs;
-            foreach (LevelObjModel building in screen.List(m_eSide))
+            WorldLevelObjManager levelObjs = m_battle.Game.World.LevelObjs;
+            foreach (LevelObjModel building in levelObjs.List(m_eSide))
             {
                 if (building.LevelObj == ELevelObj.Unknown)
                     continue;
