@@ -42,7 +42,7 @@ public class Balistics
 		// fValue is the flight fraction in 0..1; horizontal motion is linear in it and height
 		// follows v*t - g*t*t/2 with t = fValue * fly time.
 		float fDeltaTime = fValue * m_fProjectileFlyTime;
-		Vector3 vCalculatedPos = m_vLaunchPos            + m_vHorizontalVector * (float) fValue
+		Vector3 vCalculatedPos = m_vLaunchPos            + m_vHorizontalVector * fValue
                            + new Vector3( 0, 0,            m_fVerticalSpeed              * fDeltaTime
                                                           - Global.Consts.Battle.Physics.GravityForProjectiles * fDeltaTime * fDeltaTime * 0.5f );
 
@@ -82,7 +82,7 @@ public class Balistics
 
 		// Phase is clamped at 1, so after impact the position stays at the target while Time keeps
 		// running toward TotalTime.
-		m_phase.Value = m_fProjectileFlyTime > 0f ? Mathf.Clamp01( (float) m_fTime / (float) m_fProjectileFlyTime ) : 1f;
+		m_phase.Value = m_fProjectileFlyTime > 0f ? Mathf.Clamp01( m_fTime / m_fProjectileFlyTime ) : 1f;
 		m_vPosition = GetPositionAtValue( m_phase.Value );
 
 		// Facing comes from the direction to a point slightly ahead; once at the target the last

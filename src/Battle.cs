@@ -2487,8 +2487,8 @@ public class Battle: Gameplay
 			int nCurrentTime = Mathf.FloorToInt(m_fTimeToSurvive);
 			if (nCurrentTime != m_nPreviousTime)
 			{
-				int nMin = (int)nCurrentTime / 60;
-				int nSec = (int)nCurrentTime % 60;
+				int nMin = nCurrentTime / 60;
+				int nSec = nCurrentTime % 60;
 				string unitString = nMin.ToString() + ":" + nSec.ToString("00");
 				m_textObjective.Value = "Reinforcements in " + unitString;
 				m_textObjective.ResizeToFitTextFixNoStretch();

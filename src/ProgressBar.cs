@@ -159,7 +159,7 @@ public class ProgressBar
 
             float fX = Mathf.Floor(vScreenPos.x - (fTotalBarWidth/ 2.0f));
             float fY = Mathf.Floor(vScreenPos.y - fBarHeight);
-            float fX2 = fX + (float)fTotalBarWidth;
+            float fX2 = fX + fTotalBarWidth;
             float fY2 = fY + fBarHeight;
             if (fBarWidth > 0.0f)
             {
