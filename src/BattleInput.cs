@@ -374,9 +374,6 @@ public class BattleInput
 		// tick.
 		while (m_fMarketplaceAutoScrollTime >= fAutoScrollingInverval)
 		{
-			// These two locals are never read; the decay uses only the current speed.
-			float fMinAutoScrollSpeed = Global.Consts.UI.Marketplace.AutoScrollSpeed;
-			float fAbsMarketAutoScrollSpeed = Mathf.Abs(m_fMarketplaceAutoScrollSpeed);				
 				float fNewMarketplaceAutoScrollSpeed = m_fMarketplaceAutoScrollSpeed * 0.99f / (1f + Mathf.Abs(m_fMarketplaceAutoScrollSpeed) / 10000f);
 				m_fMarketplaceAutoScrollSpeed = fNewMarketplaceAutoScrollSpeed;
 			m_fMarketplaceAutoScrollTime -= fAutoScrollingInverval;

@@ -874,7 +874,6 @@ public class LevelObjSoul : ModelSoul
 	protected float GetConstructionSpeed()
 	{
 		EDayTime eDayTime = m_gameplay.GameTime.CurrentDayTime;
-		float fMult;
 		float fValue = 0;
 		
 		// The construction speed curve follows the player's side, not this building's side: Order

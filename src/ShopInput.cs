@@ -514,8 +514,6 @@ public class ShopInput
 
         while (m_fMarketplaceAutoScrollTime >= fTimeStep)
         {
-            float fScrollSpeed = Global.Consts.UI.Marketplace.AutoScrollSpeed;
-
             // Each step keeps 99% of the speed and also divides by (1 + |speed|/10000). For
             // example, a speed of 1000 becomes 990/1.1, which is 900.
             float fNewSpeed = m_fMarketplaceAutoScrollSpeed * 0.990f / (1.0f + Mathf.Abs(m_fMarketplaceAutoScrollSpeed) / 10000f);
