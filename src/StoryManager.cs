@@ -237,9 +237,6 @@ public class StoryManager
 			
 			if (m_text != string.Empty)
 			{			
-				if ( m_spriteTextBox == null )
-					m_spriteTextBox = m_world.Sprites.Create();
-				
 				// Only 1 to 3 rows pick a texture; any other count keeps whatever texture the
 				// sprite already had.
 				switch (m_nRowCount)
