@@ -229,19 +229,11 @@ public class CampaignMap : Stage
 
     public void SetupBattleButtons(World world)
     {
-        // Ensure at least the tutorial battle is unlocked
-        if (Game.SharedState.OrderCompletedMaps.Count == 0)
-        {
-            // An empty completion list gets one entry before the count below is taken.
-            // m_nAvailableBattles is then at least 2, so the index m_nAvailableBattles-1 used by
-            // SetupWorld never goes negative.
-            Game.SharedState.OrderCompletedMaps.Add(2);
-        }
-
         // The number of reachable battles is one more than the number completed, capped at the map
         // count. For example, 3 completed of 20 maps gives 4 markers, and 20 completed of 20 gives
-        // 20. This value is also the upper bound for indexing m_vBattleMarkerPos and
-        // m_BattleMarkers.
+        // 20; with none completed, only the tutorial battle is unlocked, and the index
+        // m_nAvailableBattles-1 used by SetupWorld is 0. This value is also the upper bound for
+        // indexing m_vBattleMarkerPos and m_BattleMarkers.
         m_nAvailableBattles = (Game.SharedState.OrderCompletedMaps.Count + 1 > Global.Consts.CampaignMaps.Count)
             ? Global.Consts.CampaignMaps.Count
             : Game.SharedState.OrderCompletedMaps.Count + 1;

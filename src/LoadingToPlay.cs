@@ -215,17 +215,17 @@ public class LoadingToPlay
 
             if ( m_helpPhase.IsAtMax() )
             {
-                // Goes back to Idle first, so handlers of the event see a finished state; the
-                // widgets are destroyed only after the event has been raised.
+                // Goes back to Idle and destroys the widgets first, so handlers of the event see a
+                // finished state and may show the overlay again.
                 m_eState = EState.Idle;
 
-                //Raise event when done fading out
-                RaiseDoneShowingLoadingEvent();
                 HideButtons();
                 m_world.Rectangles.Destroy(m_background as Rectangle2D);
                 m_background = null;
                 m_world.Sprites.Destroy(m_loadingImage as Sprite2D);
                 m_loadingImage = null;
+                //Raise event when done fading out
+                RaiseDoneShowingLoadingEvent();
             }
             break;
 

@@ -1181,8 +1181,8 @@ public class Shop : Gameplay
     }
     
     /// <summary>
-    /// Only the diamond button is put back into the group here. The crown button is added back only
-    /// through UpdateLvlRequirement, once the star requirement is met.
+    /// The diamond button is put back into the group here, and the crown button too while
+    /// UpdateLvlRequirement shows it enabled, that is while the star requirement is met.
     /// </summary>
     protected void ShowBuyButtonsAndPrice()
     {
@@ -1200,6 +1200,8 @@ public class Shop : Gameplay
             m_bBuyVisible = true;
             
             m_relatedButtons.Add(m_btnBuyWithDiamonds);
+            if(m_spriteBtnBuyWithCrowns.Texture == m_texBtnBuyWithCrownsEnabled && !m_relatedButtons.AllButtonsList.Contains(m_btnBuyWithCrowns))
+                m_relatedButtons.Add(m_btnBuyWithCrowns);
         }
     }
     

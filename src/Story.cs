@@ -346,6 +346,7 @@ public class Story : Stage
 
 		SetNewTitle(act.Title);
 		SetNewBackground(act.Background);
+		m_lettersManager.SpawnText(act.Line,new Vector2(60.0f*Stage.FixX,365.0f*Stage.FixY),620.0f*Stage.FixX);
 
 		m_nNextScriptAct++;
 

@@ -648,11 +648,11 @@ public class WarriorSoul : ModelSoul
         float fTimeMult = Mathf.Lerp(Global.Consts.Battle.Warriors.AttackSpeedWorstTimeMult, Global.Consts.Battle.Warriors.AttackSpeedBestTimeMult, fCombatEffectiveness);
         m_attackSpeedMultEffective = fLifeMult * fTimeMult * m_attackSpeedMult;
 
-        // Both the duration and the hit moment are divided by the same multiplier. A multiplier of
-        // 2 halves a 1.0 second attack to 0.5 and moves a 0.6 hit point to 0.3, so the hit stays
-        // at the same share of the swing.
+        // Only the duration is divided by the multiplier; the hit moment is a share of the swing.
+        // A multiplier of 2 halves a 1.0 second attack to 0.5, and a 0.6 hit point then comes
+        // 0.3 seconds in, at the same share of the swing.
         m_attackDuration = (m_bRareAttack ? m_gameplay.ItemManager.GetWarriorRareAttackDuration(this.Model.Warrior) : m_gameplay.ItemManager.GetWarriorNormalAttackDuration(this.Model.Warrior)) / m_attackSpeedMultEffective;
-        m_actualHitAtPhase = (m_bRareAttack ? m_gameplay.ItemManager.GetWarriorRareHitAtPhase(this.Model.Warrior) : m_gameplay.ItemManager.GetWarriorNormalHitAtPhase(this.Model.Warrior)) / m_attackSpeedMultEffective;
+        m_actualHitAtPhase = (m_bRareAttack ? m_gameplay.ItemManager.GetWarriorRareHitAtPhase(this.Model.Warrior) : m_gameplay.ItemManager.GetWarriorNormalHitAtPhase(this.Model.Warrior));
 
         string attackName = m_bRareAttack ? "AttackRare" : "AttackNormal";
         m_model.GameObject.animation.Rewind(attackName);
@@ -1152,10 +1152,9 @@ public class WarriorSoul : ModelSoul
                             LevelObjSoul enemyBuilding = (m_Waypoint as AttackWaypoint).Target as LevelObjSoul;
                             if (enemyBuilding != null)
                             {
-                                // An unenchanted building is scaled by the Armour enchantment
-                                // effect for the experience amount. The damage already dealt is
-                                // left unchanged.
-                                if (enemyBuilding.Enchantment == EEnchantment.Unknown)
+                                // A building with the Armour enchantment is scaled by its effect
+                                // for the experience amount, as it was for the damage taken.
+                                if (enemyBuilding.Enchantment == EEnchantment.Armour)
                                 {
                                     fGoldDamage *= this.Game.SharedState.ItemManager.GetEnchantmentEffect(EEnchantment.Armour, Global.Consts.Battle.Enchantments.Effect.Armour);
                                 }
@@ -1483,10 +1482,8 @@ public class WarriorSoul : ModelSoul
 
         // Get Sqr values.
         float fSightRangeSqr = fSightRange * fSightRange;
-        float fEnemyWarriorDistanceSqr = fSightRangeSqr;
-        // This starts as a squared distance but is later compared with plain distances, so the
-        // first candidate bar is the squared sight range.
-        float fEnemyWarriorDistance = fEnemyWarriorDistanceSqr;
+        // The first candidate bar is the sight range, as it is compared with plain distances.
+        float fEnemyWarriorDistance = fSightRange;
 
         WarriorModel closestEnemyWarrior = null;
         bool isAttackingBuilding = m_Target is LevelObjModel;

@@ -139,6 +139,47 @@ public class BattleTests
     }
 
     [Fact]
+    public void ASlowedWarriorStillHitsAndGainsExperienceForWhatTheBuildingLoses()
+    {
+        Player p = StartMap2();
+        Buy(p, "Building_Cottage", At(p, "building BuildingPlace Order"));
+        p.Wait(10f);
+        LevelObjModel cottage = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.Cottage);
+        // A sturdy orc, slowed as spells and wounds slow it, below the share of the swing where it hits.
+        WarriorModel orc = p.Game.World.God.SpawnWarriorInFieldNow(EWarrior.Orc, cottage.Position + new Vector3(4f, 0f, 0f));
+        orc.HealthMax = orc.HealthNow = 1e6f;
+        orc.Soul.RunToAttackBuildingNow(cottage);
+        orc.Soul.AttackSpeedMult = 0.4f;
+        // Each hit gives as much experience as the cottage loses: in full, and at half with Armour.
+        foreach (bool armour in new[] { false, true })
+        {
+            if (armour)
+                cottage.Soul.ApplyEnchantment(EEnchantment.Armour);
+            float health = cottage.HealthNow;
+            int experience = orc.Soul.ExperienceNow;
+            for (int i = 0; i < 300 && orc.Soul.ExperienceNow == experience; i++)
+                p.Frame();
+            Assert.True(orc.Soul.ExperienceNow > experience, "no hit");
+            Assert.InRange(orc.Soul.ExperienceNow - experience, health - cottage.HealthNow - 1f, health - cottage.HealthNow + 1f);
+        }
+    }
+
+    [Fact]
+    public void AWarriorAttackingABuildingTurnsOnlyOnEnemiesInSight()
+    {
+        Player p = StartMap2();
+        God god = p.Game.World.God;
+        LevelObjModel mainCamp = p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.MainCamp);
+        WarriorModel knight = god.SpawnWarriorInFieldNow(EWarrior.Knight, Vector3.zero);
+        knight.Soul.RunToAttackBuildingNow(mainCamp);
+        // An orc on its way to the castle, out of the knight's sight and still far from its target.
+        WarriorModel orc = god.SpawnWarriorInFieldNow(EWarrior.Orc, new Vector3(-5f, 12f, 0f));
+        orc.Soul.RunToAttackBuildingNow(p.Game.World.LevelObjs.FindFirstLevelObj(ELevelObj.Castle));
+        knight.Soul.LookForEnemyWarriorsToAttack();
+        Assert.Same(mainCamp, knight.Soul.Target);
+    }
+
+    [Fact]
     public void TapsSelectAndSellOwnBuildingsTargetEnemyOnesAndTheAttackButtonTogglesSpawning()
     {
         Player p = StartMap2();
@@ -207,6 +248,25 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheLoadingPanelCanBeShownAgainWhenItHasFadedOut()
+    {
+        Player p = StartMap2();
+        Battle battle = Battle(p);
+        LoadingToPlay loading = battle.BattleGUI.LoadingToPlay;
+        battle.ForceShowLoadingNow();
+        p.Wait(1f);
+        bool showAgain = true;
+        loading.DoneShowingLoadingEvent += (sender, e) => { if (showAgain) { showAgain = false; battle.ForceShowLoadingNow(); } };
+        p.Do("tap " + At(p, "sprite m_texBtnPlay"));
+        p.Wait(2f);
+        Assert.Contains("sprite m_texLoading", p.ScreenText());
+        p.Do("tap " + At(p, "sprite m_texBtnPlay"));
+        p.Wait(2f);
+        Assert.DoesNotContain("sprite m_texLoading", p.ScreenText());
+        Assert.Equal(LoadingToPlay.EState.Idle, loading.State);
+    }
+
+    [Fact]
     public void TheAIBuildsBuysAndAttacksOnItsOwnAndALostCastleIsADefeat()
     {
         Player p = StartMap2();
@@ -251,6 +311,8 @@ public class BattleTests
         p.Wait(2f);
         Assert.Equal("Story", p.StageName);
         p.Wait(2f);
+        // The act's line is typed out letter by letter: "Map 2 is won ...".
+        Assert.Contains("text \"M\"", p.ScreenText());
         p.Do("tap " + At(p, "sprite m_texBtnSkip"));
         var stages = new System.Collections.Generic.List<string>();
         for (int i = 0; i < 30 && p.SceneName == "EndGameOrder"; i++)

@@ -31,16 +31,20 @@ public class CampaignMapTests
     public void DraggingScrollsTheMap()
     {
         Player player = OpenMap();
-        Assert.Contains("sprite m_texBattleMarkerPics0  368,208", player.Do("screen"));
-        player.Do("drag 400 300 300 200");
-        Assert.Contains("sprite m_texBattleMarkerPics0  268,205", player.Do("screen"));
+        // A fresh save shows the tutorial battle alone, not completed, and records no completion.
+        string screen = player.Do("screen");
+        Assert.Contains("sprite m_texBattleMarkerPics0  252,268", screen);
+        Assert.DoesNotContain("m_texBattleMarkerPics1", screen);
+        Assert.Empty(State.OrderCompletedMaps);
+        player.Do("drag 400 200 300 300");
+        Assert.Contains("sprite m_texBattleMarkerPics0  152,368", player.Do("screen"));
     }
 
     [Fact]
     public void AMarkerShowsItsBattleBackClosesItAndPlayLoadsTheBattle()
     {
         Player player = OpenMap();
-        player.Do("tap 213 303");
+        player.Do("tap 284 300");
         player.Wait(1f);
         Assert.Contains("m_texBattleDescriptionPanelPics6", player.Do("screen"));
 
@@ -49,7 +53,7 @@ public class CampaignMapTests
         Assert.DoesNotContain("m_texBattleDescriptionPanelPics", player.Do("screen"));
         Assert.Equal("CampaignMapOrder", player.StageName);
 
-        player.Do("tap 213 303");
+        player.Do("tap 284 300");
         player.Wait(1f);
         player.Do("tap 640 400");
         player.Wait(2f);
@@ -115,6 +119,13 @@ public class CampaignMapTests
         player.Do("tap 695 325");
         Assert.Equal(0, State.PlayerOrderCrowns);
         Assert.Contains("Not enough Crowns!", player.Do("screen"));
+
+        // Once the box is closed, the crown button buys again.
+        player.Wait(0.5f);
+        player.Do("tap 300 370");
+        State.PlayerOrderCrowns = 2000;
+        player.Do("tap 695 325");
+        Assert.Contains("text \"Strength 3\"", player.Do("screen"));
     }
 
     [Fact]

@@ -80,6 +80,6 @@ namespace Navigation
 
         private bool		m_Finalised;
 
-        private const UInt32	k_MaxPossibleSize = 0;
+        private const UInt32	k_MaxPossibleSize = 64;
     };
 }
